@@ -1,0 +1,241 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Galsabex.Payments.Core.Serial
+{
+	/// <summary>
+	/// Summary description for SerialAPI_WinCE.
+	/// </summary>
+	internal class WinCESerialAPI : SerialAPIBase, ISerialAPI
+	{
+
+		#region SerialAPIBase overrides
+
+		public void SetCommunicationTimeouts(TimeSpan readTotalTimeoutConstant, TimeSpan writeTotalTimeoutConstant)
+		{
+            COMMTIMEOUTS cto = GetTimeoutStructure(readTotalTimeoutConstant, writeTotalTimeoutConstant);
+    
+			SetCommTimeouts(hComm_, ref cto);
+		}
+
+        /// <summary>
+        /// System call to configure the serial port.
+        /// </summary>
+        /// <param name="serialPort">Serial port name e.g. "COM1"</param>
+        /// <param name="baudRate">Unsigned 32-bit serial baud rate 2400, 4800, 9600, 19200, 38400, 56000, 57600, 115200, 128000, 256000</param>
+        /// <param name="byteSize">The number of bits per byte, the range is 7 to 8</param>
+        /// <param name="parity">The parity, 0 None, 1 Odd, 2 Even</param>
+        /// <param name="stopBits">The number of stop bits 1, 2</param>
+        public void Open(string serialPort, int baudRate, ByteSize byteSize, Parity parity, StopBits stopBits)
+		{
+			DCB dcb = new DCB(); //device control block (http://msdn.microsoft.com/library/default.asp?url=/library/en-us/dv_withotc/html/wc_dcb.asp)
+
+			// Windows CE names serial devices with a trailing colon, e.g. "COM1" becomes "COM1:".
+			hComm_	= CreateFile(serialPort + ":").ToInt32();
+
+			if (hComm_ == INVALID_HANDLE_VALUE)
+			{
+				throw new SerialException("Serial port cannot be initialised: " + GetLastError());	
+			}
+
+			try
+			{
+   
+			    // The current settings are read first so the fields not set below keep the
+			    // driver's values.
+			    if (!GetCommState(hComm_, ref dcb)) 
+			    {
+				    throw new SerialException("Unable to gain exclusive access to the serial device: " + GetLastError());	
+			    }
+
+			    dcb.BaudRate	= baudRate;
+
+				// All flag bits are cleared, which also turns off hardware and software flow
+				// control.
+				dcb.flags		= 0;
+				dcb.flags	   |= 1;	// fBinary = 1 otherwise we can't use event char
+
+				// The parity-check flag is set only for a parity other than None; the parity value
+				// itself is written either way.
+				if (parity > Parity.None) //no parity if none
+				{
+					dcb.flags	|= 2; 	// fParity = 1
+				}
+
+				dcb.Parity		= (byte)parity;
+			    dcb.ByteSize	= (byte)byteSize;
+			    dcb.StopBits	= (byte)stopBits;
+
+			    if (!SetCommState(hComm_, ref dcb)) 
+			    {
+				    uint lastSysError = GetLastError();
+
+					if(lastSysError == 13) // 0d hex - ERROR_INVALID_DATA
+				    {
+					    throw new SerialException("Serial port settings are invalid");	
+				    }
+				    else
+				    {
+					    throw new SerialException("Unable to gain exclusive access to the serial device: " + lastSysError);	
+				    }
+			    }
+			}
+			catch
+			{
+				// Any failure after the handle is open closes it so a failed Open never leaves the
+				// port held.
+				Close();
+				throw;
+			}
+		}
+
+
+		public void Close()
+		{
+			if(hComm_ != INVALID_HANDLE_VALUE)
+			{
+				CloseHandle(hComm_);
+				hComm_		   = -1; 
+			}
+		}
+
+		// Read bytes from serial
+		public ByteArray Read(int numBytes)
+		{
+			ByteArray baReceivedBytes = new ByteArray();
+			byte[] bytesbuffer = new byte[numBytes];
+			if (hComm_ != INVALID_HANDLE_VALUE)
+			{
+				int nBytesRead = 0; 
+				// The return value is not checked, so a failed read gives an empty or short result
+				// instead of an exception.
+				ReadFile(hComm_, bytesbuffer, numBytes, ref nBytesRead, IntPtr.Zero);
+
+				// Appends nBytesRead from read buffer
+				byte[] bytesBuffer2 = new byte[nBytesRead];
+				Array.Copy(bytesbuffer,0,bytesBuffer2,0,nBytesRead);
+				baReceivedBytes.Append(bytesBuffer2);
+			}
+			else
+			{
+				throw new SerialException("Attempt to read from closed port");
+			}
+
+			return baReceivedBytes;
+		}
+
+		// Write all bytes to serial
+		public int Write(byte[] writeBytes)
+		{
+			int nBytesWritten = 0; 
+			if (hComm_ != INVALID_HANDLE_VALUE)
+			{
+				// The return value is not checked; a failed write shows only as a count below
+				// writeBytes.Length.
+				WriteFile(hComm_, writeBytes, writeBytes.Length, ref nBytesWritten, IntPtr.Zero);
+			}
+			else
+			{
+				throw new SerialException("Attempt to write to closed port");
+			}
+
+			return nBytesWritten;
+		}
+
+		/// <summary>
+		/// Modem control lines are not supported on this platform; every access throws.
+		/// </summary>
+		public bool DTR
+		{
+			set
+			{
+				throw new SerialException("Not implemented");
+			}
+		}
+
+		public bool RTS
+		{
+			set
+			{
+				throw new SerialException("Not implemented");
+			}
+		}
+
+        public bool CTS
+        {
+            get
+            {
+                throw new SerialException("Not implemented");
+            }
+        }
+
+        public bool DSR
+        {
+            get
+            {
+                throw new SerialException("Not implemented");
+            }
+        }
+
+		#endregion
+
+		#region Serial port management methods
+		/// <summary>
+		/// Open the serial port for read.
+		/// </summary>
+		/// <returns>Returns the handle of the serial object. INVALID_HANDLE_VALUE if it failed.</returns>
+		protected IntPtr CreateFile(string FileName)
+		{
+            // Share mode 0 asks for exclusive access, so opening a port already in use fails.
+            return CreateFile(FileName,
+                                (uint)GENERIC_READ | (uint)GENERIC_WRITE,
+                                0,
+                                IntPtr.Zero,
+                                OPEN_EXISTING,
+                                0,
+                                IntPtr.Zero);
+		}
+
+        #endregion
+
+		#region DLL import functions for CE
+
+		[DllImport("coredll.dll", CharSet=CharSet.Auto, SetLastError=true)]
+		private static extern IntPtr CreateFile(string lpFileName,
+			uint dwDesiredAccess,
+			uint dwShareMode,
+			IntPtr lpSecurityAttributes,
+			uint dwCreationDisposition,
+			uint dwFlagsAndAttributes,
+			IntPtr hTemplateFile);
+		//doc: http://msdn.microsoft.com/library/default.asp?url=/library/en-us/FILEIO/base/createfile.asp
+
+		[DllImport("coredll.dll", CharSet=CharSet.Auto, SetLastError=true)]
+		private static extern bool GetCommState(int hFile, ref DCB lpDCB); //doc: http://msdn.microsoft.com/library/default.asp?url=/library/en-us/wceserial5/htm/_wcesdk_get_comm_state_dll.asp
+
+		[DllImport("coredll.dll", CharSet=CharSet.Auto, SetLastError=true)]
+		private static extern bool BuildCommDCB(string lpDef, ref DCB lpDCB); //doc: http://msdn.microsoft.com/library/default.asp?url=/library/en-us/wceserial5/htm/_wcesdk_build_comm_dcb.asp
+
+		[DllImport("coredll.dll", CharSet=CharSet.Auto, SetLastError=true)]
+		private static extern bool SetCommState(int hFile, ref DCB lpDCB); //doc: http://msdn.microsoft.com/library/default.asp?url=/library/en-us/wceserial5/htm/_wcesdk_set_comm_state_dll.asp
+
+		[DllImport("coredll.dll", CharSet=CharSet.Auto, SetLastError=true)]
+		private static extern bool GetCommTimeouts(int hFile, ref COMMTIMEOUTS lpCommTimeouts);
+
+		[DllImport("coredll.dll", CharSet=CharSet.Auto, SetLastError=true)]
+		private static extern bool SetCommTimeouts(int hFile, ref COMMTIMEOUTS lpCommTimeouts); //doc http://msdn.microsoft.com/library/default.asp?url=/library/en-us/wceserial5/htm/_wcesdk_get_comm_timeouts_dll.asp
+
+		[DllImport("coredll.dll", CharSet=CharSet.Auto, SetLastError=true)]
+		private static extern bool ReadFile(int hFile, byte[] lpBuffer, int nNumberOfBytesToRead, ref int lpNumberOfBytesRead, IntPtr lpOverlapped);
+
+		[DllImport("coredll.dll", CharSet=CharSet.Auto, SetLastError=true)]
+		private static extern bool WriteFile(int hFile, byte[] lpBuffer, int nNumberOfBytesToWrite, ref int lpNumberOfBytesWritten, IntPtr lpOverlapped);
+
+		[DllImport("coredll.dll")]
+		private static extern bool CloseHandle(int hObject);
+
+		[DllImport("coredll.dll")]
+		private static extern uint GetLastError();
+        #endregion
+    }
+}

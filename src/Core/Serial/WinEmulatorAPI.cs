@@ -1,0 +1,136 @@
+using System;
+using System.Text;
+
+namespace Galsabex.Payments.Core.Serial
+{
+    /// <summary>
+    /// Stands in for a serial port: each write sets the reply that the next read returns.
+    /// </summary>
+    internal class WinEmulatorAPI : SerialAPIBase, ISerialAPI
+    {
+        public void SetCommunicationTimeouts(TimeSpan readTotalTimeoutConstant, TimeSpan writeTotalTimeoutConstant)
+        {
+            // no-op
+        }
+
+        public void Open(string serialPort, int baudRate, ByteSize byteSize, Parity parity, StopBits stopBits)
+        {
+            // Open only marks the port connected; the port name and settings are ignored.
+            hComm_ = 1;
+        }
+
+        public void Close()
+        {
+            hComm_ = -1;
+        }
+
+        // Read bytes from serial
+        public ByteArray Read(int numBytes)
+        {
+            // Returns the whole pending reply whatever numBytes is, then clears it so a second
+            // read gets nothing.
+            ByteArray result = new ByteArray(responseBa_);
+            responseBa_.Clear();
+
+            return result;
+        }
+
+
+        public int Write(byte[] writeBytes)
+        {
+            if (hComm_ != -1)
+            {
+                ByteArray ba = new ByteArray(writeBytes);
+
+                // Strip out STX...ETX-LRC if present
+                if (ba.Count > 3)
+                {
+                    // Any frame longer than three bytes loses its first byte and last two, assumed
+                    // to be STX, ETX and LRC; no check is made that they are.
+                    ba = ba.SubArray(1, ba.Count - 3);
+                }
+
+                string s = System.Text.ASCIIEncoding.ASCII.GetString(ba.Bytes, 0, ba.Count);
+                if (s.ToLower() == "devicetimeout")
+                {
+                    // Simulates a device that never answers: the next read returns nothing.
+                    responseBa_ = new ByteArray();
+                }
+                else if (s.ToLower() == "nak")
+                {
+                    responseBa_ = new ByteArray((byte)NAK);
+                }
+                else if (ba.Equals(new byte[] { (byte)ACK }))
+                {
+                    // Do 'hardware ack'
+                }
+                else if (s.ToLower() == "ackrequest")
+                {
+                    responseBa_ = new ByteArray((byte)ACK);
+                }
+                else
+                {
+                    // Reply to a command
+                    responseBa_ = new ByteArray();
+                    responseBa_.Append((byte)ACK);
+                    responseBa_.Append((byte)STX);
+                    responseBa_.Append(ba);
+                    responseBa_.Append((byte)ETX);
+                    responseBa_.Append(SerialPortUtils.CalculateLrc(ba));
+                }
+            }
+            else
+            {
+                throw new SerialException("Attempt to write to closed port");
+            }
+
+            // Always reports the full input length as written, even when only part of it was
+            // echoed.
+            return writeBytes.Length;
+        }
+
+        public bool DTR
+        {
+            set
+            {
+                throw new SerialException("Not implemented");
+            }
+        }
+
+        public bool RTS
+        {
+            set
+            {
+                throw new SerialException("Not implemented");
+            }
+        }
+
+        public bool CTS
+        {
+            get
+            {
+                throw new SerialException("Not implemented");
+            }
+        }
+
+        public bool DSR
+        {
+            get
+            {
+                throw new SerialException("Not implemented");
+            }
+        }
+
+        protected IntPtr CreateFile(string FileName)
+        {
+            return IntPtr.Zero;
+        }
+
+        private const byte STX = 0x02;
+        private const byte ETX = 0x03;
+        private const byte ACK = 0x06;
+        private const byte NAK = 0x15;
+
+        private ByteArray responseBa_ = new ByteArray();
+    }
+}

@@ -1,0 +1,23 @@
+using Galsabex.Payments.Core.Testing;
+
+using Galsabex.Payments.Core.Utilities;
+using System.Net.Sockets;
+
+
+namespace Galsabex.Payments.Core.Testing
+{
+   /// <summary>
+   /// Shared simulators, one per socket call. They are static, so enabling one affects the whole
+   /// process.
+   /// </summary>
+   public sealed class Exceptions
+   {
+      private Exceptions ()
+      {
+      }
+
+      public static ExceptionSimulator BeginAccept = new ExceptionSimulator ( new SocketException ( 10055 ) );
+      public static ExceptionSimulator EndAccept = new ExceptionSimulator ( new SocketException ( 10058 ) );
+
+   }
+}

@@ -1,0 +1,5 @@
+using System.Windows.Forms;
+
+namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Management
+{
+}
