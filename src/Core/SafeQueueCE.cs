@@ -36,7 +36,7 @@ namespace Galsabex.Payments.Core
 		public SafeQueueCE()
 		{
 			// The platform decides which native wait and event functions are used.
-			if (Environment.OSVersion.Platform == PlatformID.WinCE)
+			if (System.Environment.OSVersion.Platform == PlatformID.WinCE)
 			{
 				winApi_ = new WinCEAPI();
 			}

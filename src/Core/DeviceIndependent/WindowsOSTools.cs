@@ -165,7 +165,7 @@ namespace Galsabex.Payments.Core.DeviceIndependent
 		{
 			bool supportedOS = false;
 
-			OperatingSystem os = Environment.OSVersion;
+			OperatingSystem os = System.Environment.OSVersion;
 
 			osVersion = os.ToString();
 
@@ -197,7 +197,7 @@ namespace Galsabex.Payments.Core.DeviceIndependent
 																												"6.0 "});
 
 
-			OperatingSystem os = Environment.OSVersion;
+			OperatingSystem os = System.Environment.OSVersion;
 			// Builds a key such as "5.1 Service Pack 2". With no service pack the ServicePack
 			// string is empty, which leaves the trailing space seen in entries like "5.1 ".
 			string servicePackString = string.Format("{0}.{1} {2}", os.Version.Major, os.Version.Minor, os.ServicePack);
@@ -219,7 +219,7 @@ namespace Galsabex.Payments.Core.DeviceIndependent
 			unsupportedServicePacks.AddRange(new string[] { "5.1 Service Pack 2"});
 
 
-			OperatingSystem os = Environment.OSVersion;
+			OperatingSystem os = System.Environment.OSVersion;
 			string servicePackString = string.Format("{0}.{1} {2}", os.Version.Major, os.Version.Minor, os.ServicePack);
 
 			bool spRequiresHotfix = unsupportedServicePacks.Contains(servicePackString);
@@ -228,7 +228,7 @@ namespace Galsabex.Payments.Core.DeviceIndependent
 			{
 				// Only this one file is checked; if it is missing, the hotfix is still reported as
 				// required.
-				string hotfixDllFileName = Environment.GetFolderPath(Environment.SpecialFolder.System) + @"\sxs.dll";
+				string hotfixDllFileName = System.Environment.GetFolderPath(System.Environment.SpecialFolder.System) + @"\sxs.dll";
 
 				if (File.Exists(hotfixDllFileName))
 				{

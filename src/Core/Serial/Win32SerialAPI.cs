@@ -103,7 +103,7 @@ namespace Galsabex.Payments.Core.Serial
 
 				// The parity-check flag is set only for a parity other than None; the parity value
 				// itself is written either way.
-				if (parity > Parity.None) //no parity if none
+				if (parity > Parity.No) //no parity if none
 				{
 					dcb.flags	|= 2; 	// fParity = 1
 				}

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using Galsabex.Payments.Core;
-using Galsabex.Payments.Core.EventDirector;
 
 namespace Galsabex.Payments.Core.Streams
 {

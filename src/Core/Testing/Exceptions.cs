@@ -1,6 +1,5 @@
 using Galsabex.Payments.Core.Testing;
 
-using Galsabex.Payments.Core.Utilities;
 using System.Net.Sockets;
 
 

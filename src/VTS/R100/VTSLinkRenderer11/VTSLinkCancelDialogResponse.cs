@@ -37,7 +37,7 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
 
 				// Uses the same element name, "result", as the dialog response, but here it must
 				// parse as a ResultCode name or the message is rejected.
-				ResultCode cancelResult=(ResultCode) Enum.Parse(typeof(ResultCode), result.InnerText);
+				ResultCode cancelResult=(ResultCode) Galsabex.Payments.Core.DeviceIndependent.Enum.Parse(typeof(ResultCode), result.InnerText);
 				cancelResult_=cancelResult;
 			}
 			catch(Exception)

@@ -38,7 +38,7 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
 				// than a boolean.
 				XmlNode printedOk = node.FirstChild["printed-ok"];
 
-				ResultCode printResult=(ResultCode) Enum.Parse(typeof(ResultCode), printedOk.InnerText);
+				ResultCode printResult=(ResultCode) Galsabex.Payments.Core.DeviceIndependent.Enum.Parse(typeof(ResultCode), printedOk.InnerText);
 				printResult_=printResult;
 			}
 			catch(Exception)

@@ -53,7 +53,7 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
 
 				// Enum.Parse is case-sensitive and needs the exact enum name, which matches what
 				// ToXml writes through ResultCode's ToString.
-				ResultCode resultCode=(ResultCode) Enum.Parse(typeof(ResultCode), result.InnerText);
+				ResultCode resultCode=(ResultCode) Galsabex.Payments.Core.DeviceIndependent.Enum.Parse(typeof(ResultCode), result.InnerText);
 				resultCode_=resultCode;
 				if(resultText != null)
 				{

@@ -4,8 +4,6 @@ using System.Xml;
 using Galsabex.Payments.Core.Logging;
 using Galsabex.Payments.Core.DeviceIndependent;
 using Galsabex.Payments.VTS.R100.POSTypes;
-using Galsabex.Payments.VTS.R100.Synchronisation;
-using Galsabex.Payments.VTS.R100.Protocol;
 
 namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon
 {

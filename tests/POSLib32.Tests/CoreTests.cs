@@ -1,0 +1,78 @@
+using System;
+using System.Net;
+using System.Threading;
+using Galsabex.Payments.Core;
+using Galsabex.Payments.Core.Net.TCP;
+using Xunit;
+
+namespace Galsabex.Payments.Tests
+{
+    public class CoreTests
+    {
+        [Fact]
+        public void SafeQueueCEWaitsForItemsThroughKernel32Events()
+        {
+            using (SafeQueueCE queue = new SafeQueueCE())
+            {
+                DateTime start = DateTime.Now;
+                Assert.Null(queue.Dequeue(TimeSpan.FromMilliseconds(200)));
+                Assert.True(DateTime.Now - start >= TimeSpan.FromMilliseconds(150));
+
+                queue.Enqueue("a");
+                queue.Enqueue("b");
+                Assert.Equal("a", queue.Dequeue(TimeSpan.Zero));
+                Assert.Equal("b", queue.Dequeue(TimeSpan.Zero));
+                Assert.Null(queue.Dequeue(TimeSpan.FromMilliseconds(50)));
+
+                new Thread(() => { Thread.Sleep(200); queue.Enqueue("late"); }).Start();
+                Assert.Equal("late", queue.Dequeue(TimeSpan.FromSeconds(10)));
+
+                queue.Enqueue("c");
+                queue.Clear();
+                Assert.Null(queue.Dequeue(TimeSpan.FromMilliseconds(50)));
+            }
+        }
+
+        [Fact]
+        public void TaskPoolCERunsTasksAndSurvivesOneThatThrows()
+        {
+            TaskPoolCE pool = new TaskPoolCE(2);
+            try
+            {
+                CountdownEvent done = new CountdownEvent(3);
+                pool.ScheduleTask(delegate { done.Signal(); throw new InvalidOperationException("task failure"); });
+                pool.ScheduleTask(delegate { done.Signal(); });
+                pool.ScheduleTask(delegate { done.Signal(); });
+                Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+            }
+            finally
+            {
+                pool.Dispose();
+            }
+        }
+
+        [Fact]
+        public void TcpSocketRoundTripThroughListener()
+        {
+            using (TcpSocketListener listener = new TcpSocketListener())
+            {
+                listener.StartListening(delegate(TcpSocket server)
+                {
+                    // Echo the four bytes back, each one plus one.
+                    ByteArray request = server.Read(4, TimeSpan.FromSeconds(10));
+                    ByteArray reply = new ByteArray();
+                    for (int i = 0; i < request.Count; i++)
+                        reply.Append((byte)(request[i] + 1));
+                    server.Write(reply);
+                }, IPAddress.Loopback, 0);
+
+                using (TcpSocket client = new TcpSocket())
+                {
+                    client.Connect(new IPEndPoint(IPAddress.Loopback, listener.Address.Port));
+                    client.Write(new ByteArray(new byte[] { 1, 2, 3, 4 }));
+                    Assert.Equal(new ByteArray(new byte[] { 2, 3, 4, 5 }), client.Read(4, TimeSpan.FromSeconds(10)));
+                }
+            }
+        }
+    }
+}
