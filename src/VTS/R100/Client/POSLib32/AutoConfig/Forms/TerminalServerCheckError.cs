@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Galsabex.Payments.Core.Utilities;
 
 
 namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms

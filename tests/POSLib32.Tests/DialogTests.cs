@@ -1,0 +1,124 @@
+using System;
+using System.Collections;
+using System.Threading;
+using System.Windows.Forms;
+using Galsabex.Payments.VTS.R100.Client.POSLib32.DefaultHandlers;
+using Galsabex.Payments.VTS.R100.POSTypes;
+using Xunit;
+
+namespace Galsabex.Payments.Tests
+{
+    /// <summary>
+    /// Dialogs shown by the default DialogHandler through DialogManager, as a session asks for them.
+    /// </summary>
+    public class DialogTests : IDisposable
+    {
+        readonly DialogHandler handler_ = new DialogHandler();
+
+        public void Dispose()
+        {
+            handler_.Dispose();
+        }
+
+        static PromptInfo Prompt(string text)
+        {
+            return new PromptInfo(text, null, TextAlignment.AlignCenter, "info");
+        }
+
+        POSDialogResult Show(POSDialog dialog, Action<OpenDialog> user)
+        {
+            POSDialogResult result = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            handler_.BeginExecuteDialog(dialog, delegate(POSDialogResult r) { result = r; done.Set(); });
+            if (user != null)
+                user(OpenDialog.WaitFor("BlankForm"));
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)), "dialog did not complete");
+            return result;
+        }
+
+        [Fact]
+        public void MessageDialogReturnsThePressedButtonsCodeAndShowsItsIcon()
+        {
+            POSMessageDialog dialog = new POSMessageDialog("Confirm", Prompt("Accept the amount?"), null, TimeSpan.FromSeconds(60));
+            dialog.AddButton(new ButtonInfo("Yes", "#YES"));
+            dialog.AddButton(new ButtonInfo("No", "#NO"));
+            dialog.IconType = IconType.Question;
+            POSDialogResult result = Show(dialog, delegate(OpenDialog form)
+            {
+                Assert.Equal("Confirm", form.Form.Text);
+                Assert.NotNull(form.Find<PictureBox>(p => p.Image != null).Image);
+                form.Press("No");
+            });
+            Assert.Equal("#NO", result.ResultCode);
+        }
+
+        [Fact]
+        public void InputDialogReturnsTypedTextOnlyOnceValid()
+        {
+            POSInputDialog dialog = new POSInputDialog("Details", Prompt("Enter"), null, TimeSpan.FromSeconds(60));
+            dialog.AddField(new InputField("PIN", InputFieldType.Numeric, 4, 4, ""));
+            dialog.AddField(new InputField("Name", InputFieldType.Text, 1, 10, ""));
+            POSDialogResult result = Show(dialog, delegate(OpenDialog form)
+            {
+                Button ok = form.Find<Button>(b => b.Text == "OK");
+                form.Type(0, "12a4");
+                form.Type(1, "Ann");
+                form.Run(delegate { Assert.False(ok.Enabled); });
+                form.Type(0, "1234");
+                form.Press("OK");
+            });
+            Assert.Equal("#OK", result.ResultCode);
+            Assert.Equal(new object[] { "1234", "Ann" }, result.ResultData.ToArray());
+        }
+
+        [Fact]
+        public void ListDialogReturnsTheChosenItemsIndex()
+        {
+            POSListDialog dialog = new POSListDialog("Pay by", Prompt("Choose"), null, TimeSpan.FromSeconds(60));
+            dialog.AddItem("Cash");
+            dialog.AddItem("Card");
+            POSDialogResult result = Show(dialog, delegate(OpenDialog form)
+            {
+                form.Click(form.Find<Control>(c => c.GetType().Name == "ClickableLabel" && c.Text == "Card"));
+                form.Press("OK");
+            });
+            Assert.Equal("#OK", result.ResultCode);
+            Assert.Equal(new object[] { "1" }, result.ResultData.ToArray());
+        }
+
+        [Fact]
+        public void CardSwipeDialogCancelledByTheUserReturnsNoData()
+        {
+            POSCardSwipeDialog dialog = new POSCardSwipeDialog("Card", Prompt("Swipe card"), null, TimeSpan.FromSeconds(60), false);
+            POSDialogResult result = Show(dialog, form => form.Press("Cancel"));
+            Assert.Equal("#CANCEL", result.ResultCode);
+            Assert.Empty(result.ResultData);
+        }
+
+        [Fact]
+        public void TableDialogTimesOutWithBeeps()
+        {
+            POSTableDialog dialog = new POSTableDialog("Totals", Prompt("Summary"), null, TimeSpan.FromSeconds(1));
+            TableHeaderInfo header = new TableHeaderInfo();
+            header.Text = "Item";
+            dialog.AddHeader(header);
+            TableCellInfo cell = new TableCellInfo();
+            cell.Text = "Coffee";
+            dialog.AddCell(cell);
+            BeepInfo beep = new BeepInfo();
+            beep.NumBeeps = 2;
+            beep.BeepInterval = TimeSpan.FromMilliseconds(300);
+            dialog.BeepInfo = beep;
+            Assert.Equal("#TIMEOUT", Show(dialog, null).ResultCode);
+        }
+
+        [Fact]
+        public void DialogCancelledByTheServerIsAborted()
+        {
+            POSMessageDialog dialog = new POSMessageDialog("Wait", Prompt("Processing"), null, TimeSpan.FromSeconds(60));
+            dialog.UseProgressIndicator = true;
+            POSDialogResult result = Show(dialog, form => Assert.True(handler_.OnCancelDialog()));
+            Assert.Equal("#ABORTED", result.ResultCode);
+        }
+    }
+}
