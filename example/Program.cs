@@ -1,0 +1,63 @@
+// The POS program's part, and no more: initialise the library, open a session on the terminal
+// server, run one function with the arguments given, print what came back, close.
+// Usage: POSExample.exe CONFIG.xml TERMINAL [name=value ...]
+using System;
+using System.Collections.Specialized;
+using Galsabex.Payments.VTS.R100.Client.POSLib32;
+using Galsabex.Payments.VTS.R100.Client.POSLibCommon;
+
+namespace Galsabex.Payments.Example
+{
+    public class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.WriteLine("Usage: POSExample.exe CONFIG.xml TERMINAL [name=value ...]");
+                return 2;
+            }
+
+            ServerAgent.Initialise(args[0]);
+            try
+            {
+                ITerminalSession session = ServerAgent.CreateSession();
+                try
+                {
+                    if (!session.Open(args[1], "POSExample"))
+                    {
+                        Console.WriteLine("The terminal server refused or could not be reached.");
+                        return 1;
+                    }
+
+                    NameValueCollection arguments = new NameValueCollection();
+                    for (int i = 2; i < args.Length; i++)
+                    {
+                        int equals = args[i].IndexOf('=');
+                        arguments.Add(args[i].Substring(0, Math.Max(equals, 0)), args[i].Substring(equals + 1));
+                    }
+
+                    ExecuteFunctionResult result = session.ExecuteFunction(arguments);
+                    Console.WriteLine("RequestResult: {0}", result.RequestResult);
+                    if (result.ReturnValues != null)
+                    {
+                        foreach (string name in result.ReturnValues.Keys)
+                        {
+                            Console.WriteLine("  {0} = {1}", name, result.ReturnValues[name]);
+                        }
+                    }
+                    session.Close();
+                }
+                finally
+                {
+                    session.Dispose();
+                }
+            }
+            finally
+            {
+                ServerAgent.Finalise();
+            }
+            return 0;
+        }
+    }
+}
