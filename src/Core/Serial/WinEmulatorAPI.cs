@@ -89,11 +89,15 @@ namespace Galsabex.Payments.Core.Serial
             return writeBytes.Length;
         }
 
+        /// <summary>
+        /// The emulated device is wired back to back: it raises DSR while DTR is set and CTS
+        /// while RTS is set.
+        /// </summary>
         public bool DTR
         {
             set
             {
-                throw new SerialException("Not implemented");
+                dtr_ = value;
             }
         }
 
@@ -101,7 +105,7 @@ namespace Galsabex.Payments.Core.Serial
         {
             set
             {
-                throw new SerialException("Not implemented");
+                rts_ = value;
             }
         }
 
@@ -109,7 +113,7 @@ namespace Galsabex.Payments.Core.Serial
         {
             get
             {
-                throw new SerialException("Not implemented");
+                return rts_;
             }
         }
 
@@ -117,7 +121,7 @@ namespace Galsabex.Payments.Core.Serial
         {
             get
             {
-                throw new SerialException("Not implemented");
+                return dtr_;
             }
         }
 
@@ -132,5 +136,7 @@ namespace Galsabex.Payments.Core.Serial
         private const byte NAK = 0x15;
 
         private ByteArray responseBa_ = new ByteArray();
+        private bool dtr_ = false;
+        private bool rts_ = false;
     }
 }
