@@ -1,6 +1,9 @@
 // The POS program's part, and no more: initialise the library, open a session on the terminal
 // server, run one function with the arguments given, print what came back, close.
 // Usage: POSExample.exe CONFIG.xml TERMINAL [name=value ...]
+//        POSExample.exe --app APPLICATION TERMINAL [name=value ...]
+//          (the first run of an application name shows the configuration wizard and saves
+//          its settings; later runs load them)
 using System;
 using System.Collections.Specialized;
 using Galsabex.Payments.VTS.R100.Client.POSLib32;
@@ -12,26 +15,35 @@ namespace Galsabex.Payments.Example
     {
         public static int Main(string[] args)
         {
-            if (args.Length < 2)
+            int next = (args.Length > 0 && args[0] == "--app") ? 2 : 1;
+            if (args.Length < next + 1)
             {
                 Console.WriteLine("Usage: POSExample.exe CONFIG.xml TERMINAL [name=value ...]");
+                Console.WriteLine("       POSExample.exe --app APPLICATION TERMINAL [name=value ...]");
                 return 2;
             }
 
-            ServerAgent.Initialise(args[0]);
+            if (next == 2)
+            {
+                ServerAgent.Initialise(args[1], null);
+            }
+            else
+            {
+                ServerAgent.Initialise(args[0]);
+            }
             try
             {
                 ITerminalSession session = ServerAgent.CreateSession();
                 try
                 {
-                    if (!session.Open(args[1], "POSExample"))
+                    if (!session.Open(args[next], "POSExample"))
                     {
                         Console.WriteLine("The terminal server refused or could not be reached.");
                         return 1;
                     }
 
                     NameValueCollection arguments = new NameValueCollection();
-                    for (int i = 2; i < args.Length; i++)
+                    for (int i = next + 1; i < args.Length; i++)
                     {
                         int equals = args[i].IndexOf('=');
                         arguments.Add(args[i].Substring(0, Math.Max(equals, 0)), args[i].Substring(equals + 1));

@@ -21,6 +21,14 @@ namespace Galsabex.Payments.Tests
 
         public static OpenDialog WaitFor(string formType)
         {
+            return WaitFor(formType, null);
+        }
+
+        /// <summary>
+        /// Waits for an open form of the type that is not the one given.
+        /// </summary>
+        public static OpenDialog WaitFor(string formType, Form notThis)
+        {
             DateTime end = DateTime.Now.AddSeconds(20);
             while (DateTime.Now < end)
             {
@@ -28,7 +36,7 @@ namespace Galsabex.Payments.Tests
                 for (int i = 0; i < forms.Count; i++)
                 {
                     Form form = forms[i];
-                    if (form.GetType().Name == formType && form.Visible && form.IsHandleCreated)
+                    if (form.GetType().Name == formType && form != notThis && form.Visible && form.IsHandleCreated)
                         return new OpenDialog(form);
                 }
                 Thread.Sleep(50);
@@ -67,6 +75,12 @@ namespace Galsabex.Payments.Tests
         {
             Button button = Find<Button>(b => b.Text == buttonText);
             Run(delegate { Assert.True(button.Enabled, buttonText + " is disabled"); button.PerformClick(); });
+        }
+
+        public void Type(string name, string text)
+        {
+            TextBox box = Find<TextBox>(t => t.Name == name);
+            Run(delegate { box.Text = text; });
         }
 
         public void Type(int index, string text)

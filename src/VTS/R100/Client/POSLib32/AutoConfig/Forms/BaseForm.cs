@@ -10,6 +10,16 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms
 	internal class BaseForm : Form
 	{
 		/// <summary>
+		/// Runs the Validating handlers of the form's enabled controls and returns false when one
+		/// of them cancels; the forms call it before they close with OK. (Mono's
+		/// ContainerControl.Validate runs no handlers.)
+		/// </summary>
+		protected new bool Validate()
+		{
+			return ValidateChildren(ValidationConstraints.Enabled);
+		}
+
+		/// <summary>
 		/// Selects the next item; the last item stays selected.
 		/// </summary>
 		protected void ControlPlus(ComboBox control)

@@ -139,6 +139,9 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Management
 			{
 				return;
 			}
+			// The scaling is done here once; the form must not scale itself again for its larger
+			// font when it loads.
+			form.AutoScaleMode = AutoScaleMode.None;
 			System.Collections.ArrayList controls = new System.Collections.ArrayList();
 			System.Collections.ArrayList fonts = new System.Collections.ArrayList();
 			CollectFonts(form, controls, fonts);
