@@ -4,6 +4,8 @@
 //        POSExample.exe --app APPLICATION TERMINAL [name=value ...]
 //          (the first run of an application name shows the configuration wizard and saves
 //          its settings; later runs load them)
+//        POSExample.exe --remote HOST PORT CLIENT TERMINAL [name=value ...]
+//          (the configuration is read from the terminal server's configuration service)
 using System;
 using System.Collections.Specialized;
 using Galsabex.Payments.VTS.R100.Client.POSLib32;
@@ -15,21 +17,24 @@ namespace Galsabex.Payments.Example
     {
         public static int Main(string[] args)
         {
-            int next = (args.Length > 0 && args[0] == "--app") ? 2 : 1;
+            string mode = args.Length > 0 ? args[0] : "";
+            int next = (mode == "--remote") ? 4 : (mode == "--app") ? 2 : 1;
             if (args.Length < next + 1)
             {
                 Console.WriteLine("Usage: POSExample.exe CONFIG.xml TERMINAL [name=value ...]");
                 Console.WriteLine("       POSExample.exe --app APPLICATION TERMINAL [name=value ...]");
+                Console.WriteLine("       POSExample.exe --remote HOST PORT CLIENT TERMINAL [name=value ...]");
                 return 2;
             }
 
-            if (next == 2)
+            try
             {
-                ServerAgent.Initialise(args[1], null);
+                Initialise(mode, args);
             }
-            else
+            catch (ApplicationException e)
             {
-                ServerAgent.Initialise(args[0]);
+                Console.WriteLine("Initialise failed: {0}", e.Message);
+                return 1;
             }
             try
             {
@@ -70,6 +75,22 @@ namespace Galsabex.Payments.Example
                 ServerAgent.Finalise();
             }
             return 0;
+        }
+
+        static void Initialise(string mode, string[] args)
+        {
+            if (mode == "--remote")
+            {
+                ServerAgent.Initialise(args[1], int.Parse(args[2]), args[3]);
+            }
+            else if (mode == "--app")
+            {
+                ServerAgent.Initialise(args[1], null);
+            }
+            else
+            {
+                ServerAgent.Initialise(args[0]);
+            }
         }
     }
 }

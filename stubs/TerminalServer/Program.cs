@@ -7,7 +7,9 @@
 //                  folder, sending each step to the till and waiting for its answer, then
 //                  answers with each step's result code and fields plus the arguments given;
 //   end-session    answered, then the connection is closed.
-// Usage: TerminalServer.exe [--port 21000] [--scripts DIR]
+// Beside it, on its own port, the configuration service (ConfigService.cs) answers VMP
+// readconfig requests from a folder of configuration documents.
+// Usage: TerminalServer.exe [--port 21000] [--scripts DIR] [--config-port 21011] [--configs DIR]
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Specialized;
@@ -26,15 +28,22 @@ namespace Galsabex.Payments.Stubs.TerminalServer
         public static void Main(string[] args)
         {
             int port = 21000;
+            int configPort = 21011;
             string scripts = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "scripts");
+            string configs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configs");
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--port") port = int.Parse(args[i + 1]);
                 else if (args[i] == "--scripts") scripts = args[i + 1];
+                else if (args[i] == "--config-port") configPort = int.Parse(args[i + 1]);
+                else if (args[i] == "--configs") configs = args[i + 1];
             }
             TerminalServer server = new TerminalServer(scripts);
             server.Start(port);
             Console.WriteLine("Terminal server stand-in listening on 127.0.0.1:{0}, scripts in {1}", server.Port, scripts);
+            ConfigService configService = new ConfigService(configs);
+            configService.Start(configPort);
+            Console.WriteLine("Configuration service listening on 127.0.0.1:{0}, configurations in {1}", configService.Port, configs);
             Thread.Sleep(Timeout.Infinite);
         }
     }
