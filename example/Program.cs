@@ -8,6 +8,7 @@
 //          (the configuration is read from the terminal server's configuration service)
 using System;
 using System.Collections.Specialized;
+using Galsabex.Payments.Core.Logging;
 using Galsabex.Payments.VTS.R100.Client.POSLib32;
 using Galsabex.Payments.VTS.R100.Client.POSLibCommon;
 
@@ -27,6 +28,9 @@ namespace Galsabex.Payments.Example
                 return 2;
             }
 
+            // The library's own log lines go to logs/POSExample_<date>.txt.
+            FileAppender log = new FileAppender("logs", "POSExample", "POSExample started");
+            log.Open();
             try
             {
                 Initialise(mode, args);
@@ -34,6 +38,7 @@ namespace Galsabex.Payments.Example
             catch (ApplicationException e)
             {
                 Console.WriteLine("Initialise failed: {0}", e.Message);
+                log.Close();
                 return 1;
             }
             try
@@ -73,6 +78,7 @@ namespace Galsabex.Payments.Example
             finally
             {
                 ServerAgent.Finalise();
+                log.Close();
             }
             return 0;
         }
