@@ -124,7 +124,8 @@ namespace Galsabex.Payments.Tests
             Start(null, true, ConfigurationDefaults.Dialog | ConfigurationDefaults.TerminalServer);
             Step("PrinterSelection").Press("Windows Printer");
             Step("WindowsPrinterParameters").Press("Continue");
-            Step("PrintTestPageQuery").Press("No");
+            Step("PrintTestPageQuery").Press("Yes");
+            Step("PrintedOkQuery").Press("Yes");
             Finish();
             WindowsPrinterConfig windows = Assert.IsType<WindowsPrinterConfig>(new ServerAgentConfig(application_).PrinterConfig);
             Assert.Null(windows.PrinterName);
