@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
+using Galsabex.Payments.VTS.R100.Client.POSLib32;
 using Galsabex.Payments.VTS.R100.Client.POSLib32.DefaultHandlers;
 using Galsabex.Payments.VTS.R100.POSTypes;
 using Xunit;
@@ -69,6 +71,32 @@ namespace Galsabex.Payments.Tests
             });
             Assert.Equal("#OK", result.ResultCode);
             Assert.Equal(new object[] { "1234", "Ann" }, result.ResultData.ToArray());
+        }
+
+        [Fact]
+        public void TouchscreenKeypadTypesIntoTheInputField()
+        {
+            XmlDocument config = new XmlDocument();
+            config.LoadXml("<poslib-config><vts><host>127.0.0.1</host><port>21000</port></vts><dialogs><scaling>1</scaling><touchscreen>true</touchscreen></dialogs></poslib-config>");
+            ServerAgent.Initialise(config.DocumentElement);
+            try
+            {
+                POSInputDialog dialog = new POSInputDialog("PIN", Prompt("Enter"), null, TimeSpan.FromSeconds(60));
+                dialog.AddField(new InputField("PIN", InputFieldType.Numeric, 4, 4, ""));
+                POSDialogResult result = Show(dialog, delegate(OpenDialog form)
+                {
+                    Button letters = form.Find<Button>(b => b.Text == "ABC");
+                    form.Run(delegate { Assert.False(letters.Enabled); });
+                    foreach (string key in new string[] { "1", "2", "9", "<<", "3", "4", "5" })
+                        form.Press(key);
+                    form.Press("OK");
+                });
+                Assert.Equal(new object[] { "1234" }, result.ResultData.ToArray());
+            }
+            finally
+            {
+                ServerAgent.Finalise();
+            }
         }
 
         [Fact]
