@@ -49,7 +49,8 @@ namespace Galsabex.Payments.Tests
             string folder = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
             Directory.CreateDirectory(folder);
             DateTime start = DateTime.Now;
-            string marker = "Receipt " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            // Digits only: the PDF text turns letter pairs such as "ff" into ligatures.
+            string marker = "Receipt " + new Random().Next(100000000, 999999999);
 
             Assert.True(PrintReceipt("<default-printer type='WindowsPrinter'><margintop>10</margintop><printtimeout>30</printtimeout></default-printer>", marker + "\nTotal 12.50"));
             string text = null;
