@@ -251,17 +251,17 @@ namespace Galsabex.Payments.Stubs.TerminalServer
 
             for (int i = 0; i < steps.Count; i++)
             {
-                VTSLinkRequest step = StepRequest(steps[i], i);
-                Send(step);
+                Send(StepRequest(steps[i], i));
                 int pending = 1;
                 // A cancel-dialog step follows the dialog before it after its delay, without
                 // waiting for the dialog's answer.
-                if (i + 1 < steps.Count && StepRequest(steps[i + 1], i + 1) is VTSLinkCancelDialogRequest)
+                VTSLinkRequest next = i + 1 < steps.Count ? StepRequest(steps[i + 1], i + 1) : null;
+                if (next is VTSLinkCancelDialogRequest)
                 {
                     XmlAttribute delay = ((XmlElement)steps[i + 1]).GetAttributeNode("delay");
                     Thread.Sleep(TimeSpan.FromSeconds(delay == null ? 0 : double.Parse(delay.Value)));
                     i++;
-                    Send(StepRequest(steps[i], i));
+                    Send(next);
                     pending = 2;
                 }
                 for (; pending > 0; pending--)
