@@ -235,7 +235,14 @@ namespace Galsabex.Payments.Stubs.TerminalServer
             {
                 results.Add(name, arguments[name]);
             }
-            Send(new VTSLinkExecuteFunctionResponse(request.RequestID, results));
+            try
+            {
+                Send(new VTSLinkExecuteFunctionResponse(request.RequestID, results));
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("Connection closed: {0}", e.Message);
+            }
         }
 
         void RunScript(string script, NameValueCollection arguments, NameValueCollection results)
