@@ -1,19 +1,24 @@
 /*
  * Stand-in for the seven kernel32 event functions that Core/DeviceIndependent/Win32API.cs
  * imports (CreateEvent, SetEvent, ResetEvent, PulseEvent, WaitForSingleObject, CloseHandle,
- * GetLastError), for Mono on Linux where no kernel32 exists. Events are built on pthreads:
- * manual- and auto-reset, timeouts in milliseconds with INFINITE (0xFFFFFFFF).
- * The build turns this file into libkernel32.so beside each assembly that uses the library.
+ * GetLastError), and for GetDiskFreeSpaceEx that WindowsOSTools imports, for Mono on Linux
+ * where no kernel32 exists. Events are built on pthreads: manual- and auto-reset, timeouts in
+ * milliseconds with INFINITE (0xFFFFFFFF). Disk space comes from statvfs.
+ * The build turns this file into libkernel32.so beside each assembly that uses the library;
+ * POSLib32.dll.config sends the "Kernel32.dll" import of GetDiskFreeSpaceEx to it.
  */
 #include <pthread.h>
 #include <stdlib.h>
 #include <errno.h>
 #include <time.h>
+#include <sys/statvfs.h>
 
 #define WAIT_OBJECT_0 0
 #define WAIT_TIMEOUT 258
 #define WAIT_FAILED 0xFFFFFFFFu
 #define INFINITE 0xFFFFFFFFu
+#define ERROR_PATH_NOT_FOUND 3
+#define ERROR_ACCESS_DENIED 5
 #define ERROR_INVALID_HANDLE 6
 #define ERROR_NOT_ENOUGH_MEMORY 8
 
@@ -136,6 +141,24 @@ int CloseHandle(event_t *e)
     pthread_cond_destroy(&e->cond);
     pthread_mutex_destroy(&e->mutex);
     free(e);
+    return 1;
+}
+
+/* The bytes free to the caller, the total bytes and the total free bytes of the file system
+ * that holds the directory (the current directory when it is NULL). The directory comes as
+ * UTF-8, the encoding Mono gives CharSet.Auto strings on Linux. */
+int GetDiskFreeSpaceEx(const char *directory, unsigned long long *free_to_caller,
+                       unsigned long long *total, unsigned long long *total_free)
+{
+    struct statvfs fs;
+    if (statvfs(directory == NULL ? "." : directory, &fs) != 0)
+        return fail(errno == EACCES ? ERROR_ACCESS_DENIED : ERROR_PATH_NOT_FOUND);
+    if (free_to_caller != NULL)
+        *free_to_caller = (unsigned long long)fs.f_bavail * fs.f_frsize;
+    if (total != NULL)
+        *total = (unsigned long long)fs.f_blocks * fs.f_frsize;
+    if (total_free != NULL)
+        *total_free = (unsigned long long)fs.f_bfree * fs.f_frsize;
     return 1;
 }
 

@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Threading;
 using Galsabex.Payments.Core;
+using Galsabex.Payments.Core.DeviceIndependent;
 using Galsabex.Payments.Core.Net.TCP;
 using Xunit;
 
@@ -31,6 +33,25 @@ namespace Galsabex.Payments.Tests
                 queue.Clear();
                 Assert.Null(queue.Dequeue(TimeSpan.FromMilliseconds(50)));
             }
+        }
+
+        [Fact]
+        public void DiskFreeSpaceAgreesWithDriveInfoAndFailsForAMissingDirectory()
+        {
+            string directory = Path.GetTempPath();
+            ulong free, total, totalFree;
+            Assert.True(WindowsOSTools.GetDiskFreeSpaceDetails(directory, out free, out total, out totalFree));
+            Assert.True(total >= totalFree && totalFree >= free && free > 0);
+
+            DriveInfo drive = new DriveInfo(directory);
+            const long margin = 64L * 1024 * 1024;
+            Assert.Equal(drive.TotalSize, (long)total);
+            Assert.InRange((long)free, drive.AvailableFreeSpace - margin, drive.AvailableFreeSpace + margin);
+            Assert.InRange((long)totalFree, drive.TotalFreeSpace - margin, drive.TotalFreeSpace + margin);
+
+            string missing = Path.Combine(directory, Guid.NewGuid().ToString("N"));
+            Assert.False(WindowsOSTools.GetDiskFreeSpaceDetails(missing, out free, out total, out totalFree));
+            Assert.Equal(3, new Win32API().GetLastError()); // ERROR_PATH_NOT_FOUND
         }
 
         [Fact]
