@@ -60,7 +60,7 @@ namespace Galsabex.Payments.Core
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode ();
+			return collection_.Count;
 		}
 
 		public override string ToString()

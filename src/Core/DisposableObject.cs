@@ -49,7 +49,7 @@ namespace Galsabex.Payments.Core
                     }
                     catch
                     {
-                        failedDisposeCount_++;
+                        System.Threading.Interlocked.Increment(ref failedDisposeCount_);
                     }
 
                     lock (counts_)

@@ -98,6 +98,11 @@ namespace Galsabex.Payments.Tests
                 Assert.Contains("<<log server>>", text);
                 Assert.Contains("simple event 1", text);
                 Assert.Contains("full event 2", text);
+                // The decoded event keeps the sender's process and thread.
+                Assert.Contains(string.Format("({0}:{1})", System.Diagnostics.Process.GetCurrentProcess().Id, Thread.CurrentThread.ManagedThreadId), text);
+                DateTime tomorrow = DateTime.Now.AddDays(1);
+                server.CurrentTime = tomorrow;
+                Assert.InRange(server.CurrentTime, tomorrow, tomorrow.AddMinutes(1));
             }
             finally
             {

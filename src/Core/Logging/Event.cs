@@ -38,22 +38,24 @@ namespace Galsabex.Payments.Core.Logging
             // Captured from the constructing thread, so an event must be created on the thread it
             // describes.
             this.threadId_ = Thread.CurrentThread.ManagedThreadId;
+            this.processId_ = localProcessId_;
+            this.machine_ = localMachine_;
         }
 
         /// <summary>
-        /// Process ID and host name are read once per process and shared by all events, since both
-        /// lookups are costly. A failure here surfaces as TypeInitializationException on the first
+        /// Process ID and host name are read once per process and given to every event created
+        /// here, since both lookups are costly. A failure here surfaces as TypeInitializationException on the first
         /// use of Event, which Logger.Log reports on the console.
         /// </summary>
         static Event()
         {
             Process thisProcess = System.Diagnostics.Process.GetCurrentProcess();
 
-            processId_ = thisProcess.Id;
+            localProcessId_ = thisProcess.Id;
 
             // Put these here because of performance considerations in getting
 
-            machine_ = Dns.GetHostName();
+            localMachine_ = Dns.GetHostName();
         }
 				
         /// <summary>
@@ -200,6 +202,9 @@ namespace Galsabex.Payments.Core.Logging
             string HostName = EventEncoder.GetString(source, ref index);
 			
             Event e = new Event(time, type, level, description, theEvent);
+            e.threadId_ = ThreadID;
+            e.processId_ = ProcessID;
+            e.machine_ = HostName;
             return e;
         }
 
@@ -210,10 +215,13 @@ namespace Galsabex.Payments.Core.Logging
         private string source_;
         private object eventObject_;
 
+        private string machine_;
+        private int processId_;
+
         /// <summary>
-        /// Static, so every Event in the process reports the same host name and process ID.
+        /// Host name and process ID of this process, read once.
         /// </summary>
-        private static string machine_;
-        private static int processId_;
+        private static string localMachine_;
+        private static int localProcessId_;
 	}
 }

@@ -272,7 +272,7 @@ namespace Galsabex.Payments.Core.Logging
                   {
                      try
                      {
-                        socket_.BeginRead(targetRxBufferSize_-currentRxBufferSize_);
+                        socket_.BeginRead(targetRxBufferSize_-currentRxBufferSize_,readCompleteHandler_);
                      }
                      catch (Exception exceptionInner)
                      {

@@ -95,7 +95,7 @@ namespace Galsabex.Payments.Core.Logging
             DateTime currentTime = DateTime.Now;
             lock(activeLoggers_.SyncRoot)
             {
-               IEnumerator enumerator = activeLoggers_.GetEnumerator();
+               IEnumerator enumerator = activeLoggers_.Values.GetEnumerator();
                if (enumerator.MoveNext())
                {
                   currentTime = ((ServerSocketLogger)enumerator.Current).CurrentTime;
