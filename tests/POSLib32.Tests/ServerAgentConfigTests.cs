@@ -80,5 +80,12 @@ namespace Galsabex.Payments.Tests
             config.PrinterConfig = null;
             Assert.Null(SaveAndLoad(config).PrinterConfig);
         }
+
+        [Fact]
+        public void AdminLogLocationIsOneFolderNamedAfterTheUrl()
+        {
+            Assert.Equal(Path.Combine(ComponentLocator.GetCommonApplicationDataFolder(), "BrideLin", "POS", "http___10_0_0_1_8080_admin", "Logs"),
+                ComponentLocator.GetAdminLogLocation("http://10.0.0.1:8080/admin", "POS", false));
+        }
     }
 }

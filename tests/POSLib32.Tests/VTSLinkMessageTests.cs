@@ -125,6 +125,7 @@ namespace Galsabex.Payments.Tests
         public void PipaHeaderIsCheckedBeforeItsLengthIsUsed()
         {
             Assert.Equal(123, VTSLinkHeader.MessageLength(Header("PIPA21\n00000123\n")));
+            Assert.Equal(5, VTSLinkHeader.MessageLength(Header("PIPA12\r00000005\r")));
             Assert.Equal("PIPA21\r00000003\r<a>", VTSLinkHeader.AttachHeader("<a>"));
             Assert.Throws<ApplicationException>(() => VTSLinkHeader.MessageLength(Header("PIPA21\r0000012")));
             Assert.Throws<ApplicationException>(() => VTSLinkHeader.MessageLength(Header("PIPO21\r00000123\r")));

@@ -67,8 +67,8 @@ namespace Galsabex.Payments.VTS.R100.POSTypes
 		public override int GetHashCode()
 		{
 			// Hashes only the title, which agrees with Equals because equal ToString output
-			// implies equal titles; a null title throws here.
-			return title_.GetHashCode();
+			// implies equal titles; a null title hashes as zero.
+			return title_ == null ? 0 : title_.GetHashCode();
 		}
 
 		/// <summary>

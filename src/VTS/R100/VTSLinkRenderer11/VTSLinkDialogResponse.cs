@@ -66,7 +66,7 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
 		public override string ToXml()
 		{
 			string xml = "<dialog-result>";
-			xml += "<result>" + dialogResult_.ResultCode + "</result>";
+			xml += "<result>" + NormaliseXML(dialogResult_.ResultCode) + "</result>";
 			// An empty field list writes no fields element, and reading it back adds nothing, so
 			// empty and absent round-trip the same way.
 			if(dialogResult_.ResultData != null && dialogResult_.ResultData.Count>0)

@@ -85,7 +85,7 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
                headerVersionMajor = Int32.Parse ( signature.Substring ( 4, 2 ) );
 
                // 1.11 = 12 , 1.90 = 21
-               if ( ( headerVersionMajor > 12 ) && ( headerVersionMajor <= 0x15 ) )
+               if ( ( headerVersionMajor >= 12 ) && ( headerVersionMajor <= 0x15 ) )
                {
                   try
                   {

@@ -75,7 +75,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon
             try
             {
                 // Check if the directory exists, as File.CreateText() will throw an exception otherwise
-                string dir = Directory.GetCurrentDirectory();
+                string dir = Path.GetDirectoryName(Path.GetFullPath(fileName_));
 
                     if (Directory.Exists(dir))
                     {

@@ -109,7 +109,7 @@ namespace Galsabex.Payments.VTS.R100.Common.Config
 			// perform more extensive replacement
 			return GetLocation(ensureDirectoryExists, 
 				componentName, 
-				adminURL.Replace(':', '_').Replace('/', '_'), 
+				adminURL.Replace(':', '_').Replace('/', '_').Replace('.', '_'), 
 				"Logs");
 		}
 

@@ -439,11 +439,13 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 						{
 							logger_.LogError("Unable to start a new receive thread - {0}", new_ex.Message);
 							CloseSocket();
+							success = false;
 						}
 					}
 					catch (Exception ex)
 					{
 						logger_.LogError("Unable to connect to remote host - {0}", ex.Message);
+						CloseSocket();
 						clientSocket_ = null;
 						success = false;
 					}
@@ -869,13 +871,13 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 							catch (IOException e)
 							{
 								logger_.LogError("Unable to send message - '{0}'", e.Message);
-								if (executionResult_ != null)
+								if (executionResult_ != null && locked_)
 									executionResult_.RequestResult = RequestResult.NoConnection;
 							}
 							catch (Exception e)
 							{
 								logger_.LogError("Unable to send message - '{0}'", e.Message);
-								if (executionResult_ != null)
+								if (executionResult_ != null && locked_)
 									executionResult_.RequestResult = RequestResult.GeneralFailure;
 							}
 						}
