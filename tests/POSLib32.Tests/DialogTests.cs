@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -105,13 +106,34 @@ namespace Galsabex.Payments.Tests
             POSListDialog dialog = new POSListDialog("Pay by", Prompt("Choose"), null, TimeSpan.FromSeconds(60));
             dialog.AddItem("Cash");
             dialog.AddItem("Card");
+            Form first = null;
             POSDialogResult result = Show(dialog, delegate(OpenDialog form)
             {
+                first = form.Form;
                 form.Click(form.Find<Control>(c => c.GetType().Name == "ClickableLabel" && c.Text == "Card"));
                 form.Press("OK");
             });
             Assert.Equal("#OK", result.ResultCode);
             Assert.Equal(new object[] { "1" }, result.ResultData.ToArray());
+
+            // Over 14 items scroll five to a page. Item 6 is on the second page; after paging
+            // back up, Down moves on from item 6.
+            for (int i = 2; i < 16; i++)
+                dialog.AddItem("Item " + i);
+            dialog.DefaultIndex = 6;
+            result = Show(dialog, delegate(OpenDialog shown)
+            {
+                OpenDialog form = OpenDialog.WaitFor("BlankForm", first);
+                Control up = form.Find<Control>(c => c.GetType().Name == "ImageButton" && c.Top == 0);
+                Control list = form.Find<Control>(c => c.GetType().Name == "ListControl");
+                form.Run(delegate
+                {
+                    typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(up, new object[] { EventArgs.Empty });
+                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { new KeyEventArgs(Keys.Down) });
+                });
+                form.Press("OK");
+            });
+            Assert.Equal(new object[] { "7" }, result.ResultData.ToArray());
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Galsabex.Payments.Core.Serial;
 using Galsabex.Payments.VTS.R100.Client.POSLib32;
 using Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Management;
@@ -11,16 +13,20 @@ namespace Galsabex.Payments.Tests
 {
     public class ServerAgentConfigTests
     {
-        static ServerAgentConfig SaveAndLoad(ServerAgentConfig config)
+        static ServerAgentConfig SaveAndLoad(ServerAgentConfig config, string readCulture = null)
         {
             string application = "ConfigTest" + Guid.NewGuid().ToString("N");
             config.ToXml(application);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             try
             {
+                if (readCulture != null)
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo(readCulture);
                 return new ServerAgentConfig(application);
             }
             finally
             {
+                Thread.CurrentThread.CurrentCulture = culture;
                 Directory.Delete(ConfigFileBase.GetClientsConfigPath(application), true);
             }
         }
@@ -79,6 +85,13 @@ namespace Galsabex.Payments.Tests
 
             config.PrinterConfig = null;
             Assert.Null(SaveAndLoad(config).PrinterConfig);
+
+            // The POS's own printer and a fractional scaling survive a load under a comma culture.
+            config.PrinterPOSControlled = true;
+            config.DialogScalingFactor = 1.5;
+            read = SaveAndLoad(config, "de-DE");
+            Assert.True(read.PrinterPOSControlled);
+            Assert.Equal(1.5, read.DialogScalingFactor);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Galsabex.Payments.Stubs.TerminalServer;
 using Galsabex.Payments.VTS.R100.Client.POSLib32;
+using Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Management;
 using Galsabex.Payments.VTS.R100.Client.POSLibCommon;
 using Galsabex.Payments.VTS.R100.Common.Config;
 using Xunit;
@@ -115,10 +116,14 @@ namespace Galsabex.Payments.Tests
             Assert.Null(new ServerAgentConfig(application_).PrinterConfig);
             ServerAgent.Finalise();
 
+            ServerAgentConfig saved = new ServerAgentConfig(application_);
+            saved.DialogDefaultXPos = HorizontalLocation.Default;
+            saved.ToXml(application_);
             Start(new NullPrinter(), true, ConfigurationDefaults.TerminalServer);
             Step("DialogParameters").Press("Continue");
             Finish();
             Assert.IsType<NullPrinter>(ServerAgent.DefaultPrinter);
+            Assert.Equal(HorizontalLocation.Default, new ServerAgentConfig(application_).DialogDefaultXPos);
             ServerAgent.Finalise();
 
             Start(null, true, ConfigurationDefaults.Dialog | ConfigurationDefaults.TerminalServer);

@@ -507,9 +507,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
             {
               if (chNode.Name == "scaling")
               {
-                // double.Parse uses the current culture, so "1.5" may fail on systems using a
-                // comma as decimal separator.
-                scale = double.Parse(chNode.InnerText.ToString());
+                // The file always uses a dot as decimal separator, whatever the current culture.
+                scale = double.Parse(chNode.InnerText.ToString(), System.Globalization.CultureInfo.InvariantCulture);
               }
               else if (chNode.Name == "touchscreen")
               {

@@ -92,7 +92,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
 			// Convert.ToString uses the current culture, so 1.5 can be written as "1,5";
 			// double.Parse on read uses the current culture too, so the file only reads back on a
 			// machine with matching culture settings.
-			writer.WriteElementString("scaling", Convert.ToString(this.DialogScalingFactor));
+			writer.WriteElementString("scaling", Convert.ToString(this.DialogScalingFactor, System.Globalization.CultureInfo.InvariantCulture));
 			writer.WriteElementString("touchscreen", Convert.ToString(this.DialogUseTouchscreen));
 			writer.WriteElementString("forcefocus", Convert.ToString(this.DialogForceFocus));
 			writer.WriteElementString("x-pos", Convert.ToString(this.DialogDefaultXPos));
@@ -112,11 +112,10 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
 			//
 			writer.WriteStartElement("default-printer");
 			
-			// POS-controlled wins over any PrinterConfig still held. Note that the type written is
-			// "null", which the reader does not map back to POS-controlled.
+			// POS-controlled wins over any PrinterConfig still held.
 			if(PrinterPOSControlled == true)
 			{
-				writer.WriteAttributeString("type","null");				
+				writer.WriteAttributeString("type","POSControlled");				
 			}
 			else if(PrinterConfig is WindowsPrinterConfig)
 			{
@@ -182,7 +181,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
 				XmlNode scalingNode = FindNode(dialogsNode, "scaling");
 				if (scalingNode != null)
 				{
-					this.DialogScalingFactor = double.Parse(scalingNode.InnerText);
+					this.DialogScalingFactor = double.Parse(scalingNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 				}
 
 				XmlNode xPosNode = FindNode(dialogsNode, "x-pos");

@@ -39,6 +39,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.DefaultHandlers
 
 			dialogThread_ = new Thread(new ThreadStart(DialogThread));
 			dialogThread_.Name = "DialogThread-" + dialogThread_.ManagedThreadId;
+			dialogThread_.IsBackground = true;
 			dialogThread_.Start();
 		}
 

@@ -42,8 +42,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms
             InitializeComponent();
             
             this.scalingFactor.Text = Convert.ToString(config.DialogScalingFactor);
-            // The combo box list order (Center, Left, Right / Center, Top, Bottom) must match the
-            // index mapping below; index 3 for Default has no list entry.
+            // The combo box list order (Center, Left, Right, Default / Center, Top, Bottom, Default)
+            // must match the index mapping below.
             this.defaultXPos.SelectedIndex = this.ToHorizontalLocation(config.DialogDefaultXPos);
             this.defaultYPos.SelectedIndex = this.ToVerticalLocation(config.DialogDefaultYPos);
             this.touchscreen.Checked = config.DialogUseTouchscreen;
@@ -112,7 +112,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms
 			this.defaultXPos.Items.AddRange(new object[] {
 															 "Center",
 															 "Left",
-															 "Right"});
+															 "Right",
+															 "Default"});
 			this.defaultXPos.Location = new System.Drawing.Point(176, 32);
 			this.defaultXPos.Name = "defaultXPos";
 			this.defaultXPos.Size = new System.Drawing.Size(80, 21);
@@ -126,7 +127,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms
 			this.defaultYPos.Items.AddRange(new object[] {
 															 "Center",
 															 "Top",
-															 "Bottom"});
+															 "Bottom",
+															 "Default"});
 			this.defaultYPos.Location = new System.Drawing.Point(176, 56);
 			this.defaultYPos.Name = "defaultYPos";
 			this.defaultYPos.Size = new System.Drawing.Size(80, 21);

@@ -112,7 +112,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms
 			}
 
 			// Only a SerialPrinterConfig is loaded into the controls. Any other or null printer
-			// config leaves the first entry selected in every list.
+			// config gets the defaults below.
 			SerialPrinterConfig serialPrinterConfig = config.PrinterConfig as SerialPrinterConfig;
 			if (serialPrinterConfig != null)
 			{
@@ -157,7 +157,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms
 			else
 			{
 				// These are defaults for a new configuration. Index 0 is "No" parity, 1 stop bit
-				// and 8 data bits.
+				// and 8 data bits; the baud rate is the config's own default.
+				this.ControlAssign(this.baudRate, Convert.ToString(new SerialPrinterConfig().BaudRate));
 				this.parity.SelectedIndex = 0;
 				this.stopBits.SelectedIndex = 0;
 				this.dataBits.SelectedIndex = 0;

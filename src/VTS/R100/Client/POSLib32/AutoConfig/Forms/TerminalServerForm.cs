@@ -111,6 +111,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms
 			// 
 			// cancelBtn
 			// 
+			this.cancelBtn.CausesValidation = false;
 			this.cancelBtn.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.cancelBtn.Location = new System.Drawing.Point(152, 136);
 			this.cancelBtn.Name = "cancelBtn";

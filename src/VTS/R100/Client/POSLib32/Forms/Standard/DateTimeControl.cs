@@ -19,14 +19,16 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 		public DateTimeControl( Galsabex.Payments.VTS.R100.POSTypes.InputField field, InputValidationDelegate handler, bool dateMonthSwap, Font dataFont)
 		{
 			InitialiseComponent( dataFont );
-			// Only the on-screen positions of the day and month boxes are swapped. The labels
-			// above them and the tab order stay as they were, and the result still reads each
-			// value from its own box.
+			// The day and month boxes swap places together with their labels. The tab order
+			// stays as it was, and the result still reads each value from its own box.
 			if(dateMonthSwap)
 			{
 				Point temp = txtDate_.Location;
 				txtDate_.Location = txtMonth_.Location;
 				txtMonth_.Location = temp;
+				temp = lblDD_.Location;
+				lblDD_.Location = lblMM_.Location;
+				lblMM_.Location = temp;
 			}
 
 			handler_= handler;

@@ -81,8 +81,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 				lButtonBackground = new SolidBrush ( Color.LightGray );
 			} 
 			// Do not draw when the same as the background
-			if ( ( ClientRectangle.Height != image_.Height ) && 
-				( ClientRectangle.Width != image_.Width ) )
+			if ( ( image_ == null ) || ( ( ClientRectangle.Height != image_.Height ) && 
+				( ClientRectangle.Width != image_.Width ) ) )
 			{
 				lGraphics.FillRectangle ( lButtonBackground, ClientRectangle );
 
@@ -139,12 +139,14 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 		{
 			bPushed_ = true;
 			Invalidate ();
+			base.OnMouseDown ( e );
 		}
 		
 		protected override void OnMouseUp ( MouseEventArgs e )
 		{
 			bPushed_ = false;
 			Invalidate ();
+			base.OnMouseUp ( e );
 		}
 		public Image Image
 		{

@@ -9,8 +9,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 {
    /// <summary>
    /// Paged list of dialog items shown in defaultItemCount_ labels, or 4 when the count given is
-   /// not positive. firstIndex_ and lastIndex_ are the item indexes in the first and last label,
-   /// and currentIndex_ is the selected item index.
+   /// below two, since overlapping pages need two labels. firstIndex_ and lastIndex_ are the item
+   /// indexes in the first and last label, and currentIndex_ is the selected item index.
    /// </summary>
    internal class ListControl : DataControl
    {
@@ -20,7 +20,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
          listHandler_ = handler;
 			clickHandler_ = clickHandler;
 					
-         if ( defaultItemCount > 0 )
+         if ( defaultItemCount > 1 )
          {
             defaultItemCount_ = defaultItemCount;
          }
@@ -178,9 +178,9 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
             case Keys.Up: 
                if ( currentIndex_ > 0 ) 
                { 
-                  // At the top of a page the list pages up first, so the label above the old
-                  // selection is on screen.
-                  if ( currentIndex_ == firstIndex_ ) 
+                  // At or above the top of the page the list pages up first, so the label above
+                  // the old selection is on screen.
+                  while ( currentIndex_ <= firstIndex_ ) 
                   { 
                      upArrow_Click ( null, null ); 
                   } 
@@ -191,7 +191,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
             case Keys.Down: 
                if ( currentIndex_ < ( dialog_.Items.Count - 1 ) ) 
                { 
-                  if ( currentIndex_ == lastIndex_ ) 
+                  while ( currentIndex_ >= lastIndex_ ) 
                   { 
                      downArrow_Click ( null, null ); 
                   } 
