@@ -79,12 +79,15 @@ namespace Galsabex.Payments.Tests
             {
                 listener.StartListening(delegate(TcpSocket server)
                 {
-                    // Echo the four bytes back, each one plus one.
-                    ByteArray request = server.Read(4, TimeSpan.FromSeconds(10));
-                    ByteArray reply = new ByteArray();
-                    for (int i = 0; i < request.Count; i++)
-                        reply.Append((byte)(request[i] + 1));
-                    server.Write(reply);
+                    // Echo the four bytes, then one more, back, each one plus one.
+                    foreach (int count in new[] { 4, 1 })
+                    {
+                        ByteArray request = server.Read(count, TimeSpan.FromSeconds(10));
+                        ByteArray reply = new ByteArray();
+                        for (int i = 0; i < request.Count; i++)
+                            reply.Append((byte)(request[i] + 1));
+                        server.Write(reply);
+                    }
                 }, IPAddress.Loopback, 0);
 
                 using (TcpSocket client = new TcpSocket())
@@ -92,6 +95,15 @@ namespace Galsabex.Payments.Tests
                     client.Connect(new IPEndPoint(IPAddress.Loopback, listener.Address.Port));
                     client.Write(new ByteArray(new byte[] { 1, 2, 3, 4 }));
                     Assert.Equal(new ByteArray(new byte[] { 2, 3, 4, 5 }), client.Read(4, TimeSpan.FromSeconds(10)));
+
+                    // A read that the waiting bytes complete at once still reports completion.
+                    client.Write(new ByteArray(new byte[] { 7 }));
+                    Thread.Sleep(300);
+                    IStreamReadOperation read = client.BeginRead(1);
+                    System.Threading.Tasks.Task<bool> waited = System.Threading.Tasks.Task.Run(() => read.WaitForCompletion(TimeSpan.FromSeconds(1)));
+                    Assert.True(waited.Wait(TimeSpan.FromSeconds(5)), "WaitForCompletion hung");
+                    Assert.True(waited.Result);
+                    Assert.Equal(new ByteArray(new byte[] { 8 }), read.End());
                 }
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Galsabex.Payments.Core;
@@ -81,13 +82,35 @@ namespace Galsabex.Payments.Tests
         public void VmpRequestOverSsl()
         {
             X509Certificate2 certificate = MakeCertificate();
+            // Refused while the self-signed certificate is not trusted.
+            Assert.Null(SslRequest(certificate, SslProtocols.Tls12, false));
+            // Mono's TLS trusts the hashed PEM files in its user store.
+            string trust = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust");
+            Directory.CreateDirectory(trust);
+            string trusted = Path.Combine(trust, OpenSsl("x509 -hash -noout -in \"" + Path.Combine(folder_, "cert.pem") + "\"").Trim() + ".0");
+            File.Copy(Path.Combine(folder_, "cert.pem"), trusted, true);
+            try
+            {
+                ByteArray response = SslRequest(certificate, SslProtocols.Tls12, true);
+                Assert.StartsWith("<poslib-config><vts>", Encoding.UTF8.GetString(response.Bytes, 0, response.Count));
+                // A server that offers only TLS 1.0 is refused.
+                Assert.Null(SslRequest(certificate, SslProtocols.Tls, false));
+            }
+            finally
+            {
+                File.Delete(trusted);
+            }
+        }
+
+        ByteArray SslRequest(X509Certificate2 certificate, SslProtocols protocols, bool twice)
+        {
             using (TcpSocketListener listener = new TcpSocketListener())
             {
                 listener.StartListening(delegate(TcpSocket socket)
                 {
                     using (StreamStack stream = new StreamStack(socket))
                     {
-                        stream.PushModifier(new SslServerStream(certificate, false, System.Security.Authentication.SslProtocols.Tls, null));
+                        stream.PushModifier(new SslServerStream(certificate, false, protocols, null));
                         service_.Serve(stream);
                     }
                 }, IPAddress.Loopback, 0);
@@ -96,9 +119,9 @@ namespace Galsabex.Payments.Tests
                 {
                     ByteArray request = new ByteArray(Encoding.ASCII.GetBytes("<configrequest><operation name=\"readconfig\" client=\"till1\" application=\"poslib-config\" /></configrequest>"));
                     ByteArray response = client.SendRequest(0, request, TimeSpan.FromSeconds(10));
-                    Assert.NotNull(response);
-                    Assert.StartsWith("<poslib-config><vts>", Encoding.UTF8.GetString(response.Bytes, 0, response.Count));
-                    Assert.NotNull(client.SendRequest(0, request, TimeSpan.FromSeconds(10)));
+                    if (twice)
+                        Assert.NotNull(client.SendRequest(0, request, TimeSpan.FromSeconds(10)));
+                    return response;
                 }
             }
         }
@@ -111,16 +134,19 @@ namespace Galsabex.Payments.Tests
             return new X509Certificate2(pfx, "test");
         }
 
-        static void OpenSsl(string arguments)
+        static string OpenSsl(string arguments)
         {
             ProcessStartInfo info = new ProcessStartInfo("openssl", arguments);
             info.UseShellExecute = false;
             info.RedirectStandardError = true;
+            info.RedirectStandardOutput = true;
             using (Process process = Process.Start(info))
             {
+                string output = process.StandardOutput.ReadToEnd();
                 string error = process.StandardError.ReadToEnd();
                 process.WaitForExit();
                 Assert.True(process.ExitCode == 0, error);
+                return output;
             }
         }
     }

@@ -88,9 +88,8 @@ namespace Galsabex.Payments.Core.Streams
 		{
 			get
 			{
-				// TimeSpan.MaxValue, the default, does not fit in int after the cast, so the value
-				// read back is not the value that was set.
-				return (int)readTimeout_.TotalMilliseconds;
+				// TimeSpan.MaxValue, the default, reads back as Timeout.Infinite.
+				return readTimeout_ == TimeSpan.MaxValue ? System.Threading.Timeout.Infinite : (int)readTimeout_.TotalMilliseconds;
 			}
 			set
 			{
@@ -111,7 +110,7 @@ namespace Galsabex.Payments.Core.Streams
 		{
 			get
 			{
-				return (int)writeTimeout_.TotalMilliseconds;
+				return writeTimeout_ == TimeSpan.MaxValue ? System.Threading.Timeout.Infinite : (int)writeTimeout_.TotalMilliseconds;
 			}
 			set
 			{
@@ -394,13 +393,16 @@ namespace Galsabex.Payments.Core.Streams
 					{
 					}
 				}
+				if (error_ != null)
+				{
+					throw new System.IO.IOException(error_.Message, error_);
+				}
 
 				return bytesRead_;
 			}
 
 			/// <summary>
-			/// Errors are only logged, so a failed read completes with bytesRead_ still zero and
-			/// looks like a zero-length read.
+			/// A failed read is logged and kept, and End throws it.
 			/// </summary>
 			private void OnReadComplete(object sender, EventArgs args)
 			{
@@ -416,6 +418,7 @@ namespace Galsabex.Payments.Core.Streams
 				catch (Exception ex)
 				{
 					logger_.LogWarning("Unexpected exception during read completion - {0}", ex);
+					error_ = ex;
 				}
 				finally
 				{
@@ -494,6 +497,7 @@ namespace Galsabex.Payments.Core.Streams
 			private ManualResetEvent event_;
 
 			private int bytesRead_=0;
+			private Exception error_;
 
 			private object lockObject_ =new object();
 

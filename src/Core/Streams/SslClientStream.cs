@@ -9,11 +9,11 @@ namespace Galsabex.Payments.Core.Streams
 	public class SslClientStream : SecureStream
 	{
 		X509CertificateCollection clientCertificates_ = new X509CertificateCollection();
-		SslProtocols protocols_ = System.Security.Authentication.SslProtocols.Tls;
+		SslProtocols protocols_ = System.Security.Authentication.SslProtocols.Tls12;
 		bool checkCertificateRevocationList_;
 
 		public SslClientStream(string targetHost)
-			: this(new X509CertificateCollection(), SslProtocols.Tls, new SslServerNameAuthenticator(targetHost))
+			: this(new X509CertificateCollection(), SslProtocols.Tls12, new SslServerNameAuthenticator(targetHost))
 		{
 		}
 

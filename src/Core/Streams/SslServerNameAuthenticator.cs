@@ -45,7 +45,7 @@ namespace Galsabex.Payments.Core.Streams
 			}
 			else
 			{
-				if ((sslPolicyErrors & System.Net.Security.SslPolicyErrors.RemoteCertificateNameMismatch) == 0)
+				if ((sslPolicyErrors & (System.Net.Security.SslPolicyErrors.RemoteCertificateNameMismatch | System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors)) == 0)
 				{
 					peerStatus = true;
 				}

@@ -10,10 +10,10 @@ namespace Galsabex.Payments.Core.Streams
 	{
 		X509Certificate serverCertificate_;
 		bool clientCertificateRequired_ = false;
-		SslProtocols supportedProtocols_ = System.Security.Authentication.SslProtocols.Tls;
+		SslProtocols supportedProtocols_ = System.Security.Authentication.SslProtocols.Tls12;
 
 		public SslServerStream(X509Certificate serverCertificate)
-			: this(serverCertificate, false, System.Security.Authentication.SslProtocols.Tls, null)
+			: this(serverCertificate, false, System.Security.Authentication.SslProtocols.Tls12, null)
 		{
 		}
 

@@ -110,6 +110,7 @@ namespace Galsabex.Payments.Core.Streams
 					{
 						// Calculate the amount of time left of the timeout period for this call
 						timeout = timeout - (DateTime.Now - start);
+						start = DateTime.Now;
 
 						if (timeout >= TimeSpan.Zero)
 						{
@@ -117,7 +118,7 @@ namespace Galsabex.Payments.Core.Streams
                             {
                                 // Only streams that support timeouts get the per-read limit. On
                                 // other streams Read blocks as long as the stream itself does.
-                                this.stream_.ReadTimeout = (int)timeout.TotalMilliseconds;
+                                this.stream_.ReadTimeout = Math.Max(1, (int)timeout.TotalMilliseconds);
                             }
                             
                             //Read max possible amount we can as we are just going to be
@@ -202,7 +203,7 @@ namespace Galsabex.Payments.Core.Streams
 					{
                         if (this.stream_.CanTimeout)
                         {
-                            this.stream_.WriteTimeout = (int) recalcdTimeout.TotalMilliseconds;
+                            this.stream_.WriteTimeout = Math.Max(1, (int) recalcdTimeout.TotalMilliseconds);
                         }
                         
                         // Stream.Write writes all count bytes or throws, so success reports the

@@ -817,7 +817,7 @@ namespace Galsabex.Payments.Core.Messaging.VMP
                         switch (secureProtocol_)
                         {
                             case SecureProtocol.SSL:
-                                stream_.PushModifier(new SslClientStream(null, System.Security.Authentication.SslProtocols.Default, (ISslServerAuthenticator)serverAuthenticator_, sslPerformCRLChecking_));
+                                stream_.PushModifier(new SslClientStream(null, System.Security.Authentication.SslProtocols.Tls12, (ISslServerAuthenticator)serverAuthenticator_, sslPerformCRLChecking_));
                                 break;
                             case SecureProtocol.Negotiate:
                                 stream_.PushModifier(new SecureClientStream());

@@ -45,8 +45,8 @@ namespace Galsabex.Payments.Core.Net.TCP
             public bool WaitForCompletion(TimeSpan timeout)
             {
                 DateTime end = DateTime.Now.Add(timeout);
-                // Spins until StartRead has run, because asyncResult_ is null before that; this
-                // wait ignores the timeout.
+                // Spins until StartRead has run, or Begin completed at once, because asyncResult_
+                // is null before that; this wait ignores the timeout.
                 while (!started_)
                 {
                     Thread.Sleep(TimeSpan.FromSeconds(0.05));
@@ -142,6 +142,7 @@ namespace Galsabex.Payments.Core.Net.TCP
                         else
                         {
                             //// Read is complete
+                            started_ = true;
                             Complete();
 
                             //// Call user handler on a new thread
@@ -283,7 +284,9 @@ namespace Galsabex.Payments.Core.Net.TCP
                     {
                         started_ = true;
                         CompleteAndEndStream();
-                        if (readCompleteHandler_ != null)
+                        // A failed follow-up read (asyncResult_ already set) leaves the handler
+                        // to OnReadComplete's finally, so it runs once.
+                        if (readCompleteHandler_ != null && asyncResult_ == null)
                         {
                             // This call runs synchronously while holding lockObject_.
                             readCompleteHandler_(this, null);

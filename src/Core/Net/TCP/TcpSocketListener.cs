@@ -229,7 +229,8 @@ namespace Galsabex.Payments.Core.Net.TCP
 
                 lock (lockObject_)
                 {
-                    Restart();
+                    if (!Disposed)
+                        Restart();
                 }
             }
             catch (Exception ex)
