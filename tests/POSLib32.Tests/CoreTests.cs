@@ -73,6 +73,30 @@ namespace Galsabex.Payments.Tests
         }
 
         [Fact]
+        public void StreamReadKeepsItsWholeTimeoutAndReturnsWhatArrived()
+        {
+            System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port))
+            using (System.Net.Sockets.TcpClient peer = listener.AcceptTcpClient())
+            using (Galsabex.Payments.Core.Streams.StreamStack stream = new Galsabex.Payments.Core.Streams.StreamStack(client.GetStream()))
+            {
+                listener.Stop();
+                // Bytes come at 0.5, 1.0 and 1.75 seconds into a 2-second read of four.
+                System.Threading.Tasks.Task.Run(delegate
+                {
+                    foreach (int wait in new[] { 500, 500, 750 })
+                    {
+                        Thread.Sleep(wait);
+                        peer.GetStream().Write(new byte[] { 9 }, 0, 1);
+                    }
+                });
+                ByteArray buffer = new ByteArray(4, (byte)0);
+                Assert.Equal(3, stream.Read(buffer, 0, 4, 4, TimeSpan.FromSeconds(2)));
+            }
+        }
+
+        [Fact]
         public void TcpSocketRoundTripThroughListener()
         {
             using (TcpSocketListener listener = new TcpSocketListener())

@@ -125,7 +125,19 @@ namespace Galsabex.Payments.Core.Streams
                             //building up a buffer. We cannot use the min count to read,
                             //as we know have a buffer per read.
                             //if min > reaceived then wer do another read and build our buffer on top of received.
-							bytesRead = this.stream_.Read(buffer.Bytes, index + bytesReceived, maxCount - bytesReceived);
+							try
+							{
+								bytesRead = this.stream_.Read(buffer.Bytes, index + bytesReceived, maxCount - bytesReceived);
+							}
+							catch (IOException e)
+							{
+								// A stream's own read timeout throws instead of returning 0; the
+								// bytes that arrived before it are still returned.
+								SocketException socketError = e.InnerException as SocketException;
+								if (socketError == null || (socketError.SocketErrorCode != SocketError.TimedOut && socketError.SocketErrorCode != SocketError.WouldBlock))
+									throw;
+								bytesRead = 0;
+							}
 						
 							// Each read asks for all the space left up to maxCount, so the total
 							// can exceed minCount. Example: with minCount 10 and maxCount 100, a
