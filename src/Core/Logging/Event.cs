@@ -44,8 +44,9 @@ namespace Galsabex.Payments.Core.Logging
 
         /// <summary>
         /// Process ID and host name are read once per process and given to every event created
-        /// here, since both lookups are costly. A failure here surfaces as TypeInitializationException on the first
-        /// use of Event, which Logger.Log reports on the console.
+        /// here, since both lookups are costly. A failure here surfaces as
+        /// TypeInitializationException on the first use of Event, which Logger.Log reports on the
+        /// console.
         /// </summary>
         static Event()
         {

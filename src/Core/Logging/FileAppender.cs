@@ -141,6 +141,17 @@ namespace Galsabex.Payments.Core.Logging
          catch
          {
             currentPath_ = "";
+            if (writer_ != null)
+            {
+               // Disposing closes the file even when the flush inside it fails again.
+               try
+               {
+                  writer_.Dispose();
+               }
+               catch
+               {
+               }
+            }
             writer_ = null;
          }
       }

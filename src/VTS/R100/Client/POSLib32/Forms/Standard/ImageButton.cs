@@ -127,6 +127,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 				border.Height -= 1;
 				lGraphics.DrawRectangle ( new Pen ( Color.Black ), border );
 			}
+			lGraphics.Dispose ();
 			e.Graphics.DrawImage ( m_bmpOffscreen_, 0, 0 );
 			base.OnPaint ( e );
 		}

@@ -44,7 +44,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 			// The Graphics belongs to this paint event only and must not be used after OnPaint
 			// returns.
 			gxOff_ = e.Graphics;
-			gxOff_.DrawRectangle(new Pen(Color.Black), r);
+			using (Pen pen = new Pen(Color.Black))
+				gxOff_.DrawRectangle(pen, r);
 		}
 	}
 }

@@ -65,6 +65,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
             Graphics g = label_.CreateGraphics ();
 
 			SizeF text = g.MeasureString ( this.label_.Text, this.Font, label_.Width );
+            g.Dispose ();
             // The cast truncates the measured height, and the extra pixel covers the dropped
             // fraction.
             label_.Height = ( (int) text.Height ) + 1;
@@ -112,6 +113,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
             // The height is measured for a 200-pixel wrap, while the label is then given the full
             // width passed in.
             SizeF text = g.MeasureString ( label_.Text, this.Font, 200 );
+            g.Dispose ();
             label_.Height = ( (int) text.Height ) + 1;
             this.Height = label_.Height;
             label_.Width = width;
