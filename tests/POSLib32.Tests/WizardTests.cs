@@ -150,6 +150,17 @@ namespace Galsabex.Payments.Tests
             Assert.Equal("The auto-configuration did not complete.", error_.Message);
             Assert.False(File.Exists(ConfigFileBase.GetClientsConfigFilePath(ServerAgentConfig.ConfigName, application_)));
             Assert.Throws<ApplicationException>(() => ServerAgent.Finalise());
+
+            // Cancel can take the focus, as a click does, from a port that fails its check.
+            Start(null, false, ConfigurationDefaults.Dialog);
+            OpenDialog terminal = Step("TerminalServerForm");
+            terminal.Type("port", "none");
+            TextBox port = terminal.Find<TextBox>(t => t.Name == "port");
+            Button cancel = terminal.Find<Button>(b => b.Text == "Cancel");
+            terminal.Run(() => { port.Focus(); cancel.Focus(); Assert.True(cancel.Focused); });
+            terminal.Press("Cancel");
+            Assert.True(pos_.Join(TimeSpan.FromSeconds(30)));
+            Assert.Equal("The auto-configuration did not complete.", error_.Message);
         }
     }
 }
