@@ -78,8 +78,18 @@ namespace Galsabex.Payments.Tests
         public void TouchscreenKeypadTypesIntoTheInputField()
         {
             XmlDocument config = new XmlDocument();
-            config.LoadXml("<poslib-config><vts><host>127.0.0.1</host><port>21000</port></vts><dialogs><scaling>1</scaling><touchscreen>true</touchscreen></dialogs></poslib-config>");
-            ServerAgent.Initialise(config.DocumentElement);
+            config.LoadXml("<poslib-config><vts><host>127.0.0.1</host><port>21000</port></vts><dialogs><scaling>1.5</scaling><touchscreen>true</touchscreen></dialogs></poslib-config>");
+            // The file's dot is read as a decimal point under a comma culture too.
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                ServerAgent.Initialise(config.DocumentElement);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             try
             {
                 POSInputDialog dialog = new POSInputDialog("PIN", Prompt("Enter"), null, TimeSpan.FromSeconds(60));
@@ -87,6 +97,8 @@ namespace Galsabex.Payments.Tests
                 POSDialogResult result = Show(dialog, delegate(OpenDialog form)
                 {
                     Button letters = form.Find<Button>(b => b.Text == "ABC");
+                    // 1.5 times the designed size, not 15 times.
+                    form.Run(delegate { Assert.InRange(form.Form.Width, 300, 1000); });
                     form.Run(delegate { Assert.False(letters.Enabled); });
                     foreach (string key in new string[] { "1", "2", "9", "<<", "3", "4", "5" })
                         form.Press(key);

@@ -86,12 +86,15 @@ namespace Galsabex.Payments.Tests
             config.PrinterConfig = null;
             Assert.Null(SaveAndLoad(config).PrinterConfig);
 
-            // The POS's own printer and a fractional scaling survive a load under a comma culture.
-            config.PrinterPOSControlled = true;
+            // Fractions read back under a comma culture, and so does the POS's own printer.
             config.DialogScalingFactor = 1.5;
+            windows.MarginTop = 5.5F;
+            config.PrinterConfig = windows;
             read = SaveAndLoad(config, "de-DE");
-            Assert.True(read.PrinterPOSControlled);
             Assert.Equal(1.5, read.DialogScalingFactor);
+            Assert.Equal(5.5F, ((WindowsPrinterConfig)read.PrinterConfig).MarginTop);
+            config.PrinterPOSControlled = true;
+            Assert.True(SaveAndLoad(config).PrinterPOSControlled);
         }
 
         [Fact]

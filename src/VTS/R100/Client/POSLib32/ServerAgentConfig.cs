@@ -89,9 +89,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
 			// Writer dialog/display settings
 			//
 			writer.WriteStartElement("dialogs");
-			// Convert.ToString uses the current culture, so 1.5 can be written as "1,5";
-			// double.Parse on read uses the current culture too, so the file only reads back on a
-			// machine with matching culture settings.
+			// The scaling is written and read with a dot as decimal separator, whatever the
+			// current culture, so the file reads back on any machine.
 			writer.WriteElementString("scaling", Convert.ToString(this.DialogScalingFactor, System.Globalization.CultureInfo.InvariantCulture));
 			writer.WriteElementString("touchscreen", Convert.ToString(this.DialogUseTouchscreen));
 			writer.WriteElementString("forcefocus", Convert.ToString(this.DialogForceFocus));

@@ -61,9 +61,9 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
 			{
 				writer.WriteElementString("printername", this.printerName_);
 			}
-			writer.WriteElementString("margintop", Convert.ToString(this.marginTop_));
-			writer.WriteElementString("marginleft", Convert.ToString(this.marginLeft_));
-			writer.WriteElementString("lineheight", Convert.ToString(this.lineHeight_));
+			writer.WriteElementString("margintop", Convert.ToString(this.marginTop_, System.Globalization.CultureInfo.InvariantCulture));
+			writer.WriteElementString("marginleft", Convert.ToString(this.marginLeft_, System.Globalization.CultureInfo.InvariantCulture));
+			writer.WriteElementString("lineheight", Convert.ToString(this.lineHeight_, System.Globalization.CultureInfo.InvariantCulture));
 			writer.WriteElementString("printtimeout", Convert.ToString(this.printTimeout_));
 		}
 
@@ -81,17 +81,17 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
 			tmp = ConfigFileBase.FindNode(node, "margintop");
 			if (tmp != null)
 			{
-				this.marginTop_ = float.Parse(tmp.InnerText);
+				this.marginTop_ = float.Parse(tmp.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			tmp = ConfigFileBase.FindNode(node, "marginleft");
 			if (tmp != null)
 			{
-				this.marginLeft_ = float.Parse(tmp.InnerText);
+				this.marginLeft_ = float.Parse(tmp.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			tmp = ConfigFileBase.FindNode(node, "lineheight");
 			if (tmp != null)
 			{
-				this.lineHeight_ = float.Parse(tmp.InnerText);
+				this.lineHeight_ = float.Parse(tmp.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			tmp = ConfigFileBase.FindNode(node, "printtimeout");
 			if (tmp != null)

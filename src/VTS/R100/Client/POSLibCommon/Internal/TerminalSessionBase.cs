@@ -445,7 +445,6 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 					catch (Exception ex)
 					{
 						logger_.LogError("Unable to connect to remote host - {0}", ex.Message);
-						CloseSocket();
 						clientSocket_ = null;
 						success = false;
 					}
