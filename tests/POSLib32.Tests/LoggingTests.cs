@@ -112,6 +112,32 @@ namespace Galsabex.Payments.Tests
         }
 
         [Fact]
+        public void SocketLoggerDropsAConnectionThatClosesMidMessage()
+        {
+            int port = FreePort();
+            SocketLogger server = new SocketLogger(folder_, port);
+            server.Open();
+            try
+            {
+                using (TcpClient client = new TcpClient("127.0.0.1", port))
+                {
+                    for (int i = 0; i < 50 && server.Active == 0; i++)
+                        Thread.Sleep(100);
+                    Assert.Equal(1, server.Active);
+                    client.GetStream().Write(EventMessage.MakeRawMsg("till3", new byte[] { 1 }), 0, 3);
+                    Thread.Sleep(300);
+                }
+                for (int i = 0; i < 50 && server.Active > 0; i++)
+                    Thread.Sleep(100);
+                Assert.Equal(0, server.Active);
+            }
+            finally
+            {
+                server.Close();
+            }
+        }
+
+        [Fact]
         public void SocketAppenderConfigurationIsChecked()
         {
             Assert.Equal("Configuration is missing a host (address)", Assert.Throws<ApplicationException>(() => new SocketAppender(Xml("<port>1</port><filename>a</filename>"))).Message);
