@@ -73,6 +73,22 @@ namespace Galsabex.Payments.Tests
         }
 
         [Fact]
+        public void ListenerDisposedAfterAnAcceptErrorStaysClosed()
+        {
+            TcpSocketListener listener = new TcpSocketListener();
+            listener.StartListening(delegate(TcpSocket socket) { socket.Dispose(); }, IPAddress.Loopback, 0);
+            int port = listener.Address.Port;
+            // The accept fails, which queues a restart three seconds on; the listener is
+            // disposed before then.
+            Galsabex.Payments.Core.Testing.Exceptions.EndAccept.Enable(1);
+            new System.Net.Sockets.TcpClient("127.0.0.1", port).Close();
+            Thread.Sleep(500);
+            listener.Dispose();
+            Thread.Sleep(TimeSpan.FromSeconds(7));
+            Assert.Throws<System.Net.Sockets.SocketException>(() => new System.Net.Sockets.TcpClient("127.0.0.1", port));
+        }
+
+        [Fact]
         public void StreamReadKeepsItsWholeTimeoutAndReturnsWhatArrived()
         {
             System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
