@@ -181,6 +181,21 @@ namespace Galsabex.Payments.Tests
             dialog.UseProgressIndicator = true;
             POSDialogResult result = Show(dialog, form => Assert.True(handler_.OnCancelDialog()));
             Assert.Equal("#ABORTED", result.ResultCode);
+
+            // A dialog queued behind the cancelled one still shows and answers.
+            POSMessageDialog next = new POSMessageDialog("Next", Prompt("Continue?"), null, TimeSpan.FromSeconds(60));
+            next.AddButton(new ButtonInfo("OK", "#OK"));
+            POSDialogResult nextResult = null;
+            result = Show(dialog, delegate(OpenDialog form)
+            {
+                handler_.BeginExecuteDialog(next, r => nextResult = r);
+                Assert.True(handler_.OnCancelDialog());
+                OpenDialog.WaitFor("BlankForm", form.Form).Press("OK");
+            });
+            Assert.Equal("#ABORTED", result.ResultCode);
+            for (int i = 0; i < 100 && nextResult == null; i++)
+                Thread.Sleep(100);
+            Assert.Equal("#OK", nextResult.ResultCode);
         }
     }
 }

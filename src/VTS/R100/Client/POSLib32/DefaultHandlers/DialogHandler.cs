@@ -81,10 +81,6 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.DefaultHandlers
 		/// <param name="onCompletion"></param>
 		public virtual void BeginExecuteDialog(POSDialog dialog, ExecuteDialogComplete onCompletion)
 		{
-			// Re-enabled for every new dialog, so a cancel only affects the dialog that was open
-			// at that moment.
-			DialogManager.Enabled = true;
-			
  			log_.LogDebug("Scheduling UI thread to execute dialog");
  			dialogQueue_.Enqueue(new ExecuteDialogTask(dialog, onCompletion));
 		}
@@ -103,6 +99,9 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.DefaultHandlers
 				//Execute it if not null
 				if (task != null)
 				{
+					// Re-enabled as each dialog starts, not when it is queued, so a cancel only
+					// affects the dialog that was open at that moment.
+					DialogManager.Enabled = true;
 					task.Execute();
 				}
 				else
