@@ -433,7 +433,7 @@ namespace Galsabex.Payments.Core.Streams
 						{
 							// The callback exception is caught and logged so it cannot escape into
 							// the stream's completion thread.
-							callback_((IAsyncResult)this);
+							callback_(this);
 						}
 						catch (Exception ex)
 						{

@@ -41,7 +41,7 @@ namespace Galsabex.Payments.Core.Streams
 
 			OnAuthenticate();
 
-			stream_ = (System.IO.Stream)authStream_;
+			stream_ = authStream_;
 		}
 
 		protected abstract void OnAuthenticate();
@@ -108,8 +108,7 @@ namespace Galsabex.Payments.Core.Streams
 			{
 				ThrowIfNotAttached();
 
-				System.Security.Principal.TokenImpersonationLevel imperLevel;
-				imperLevel = System.Security.Principal.TokenImpersonationLevel.None;
+				System.Security.Principal.TokenImpersonationLevel imperLevel = System.Security.Principal.TokenImpersonationLevel.None;
 				if (authStream_ is System.Net.Security.NegotiateStream)
 				{
 					imperLevel = ((System.Net.Security.NegotiateStream)authStream_).ImpersonationLevel;

@@ -86,7 +86,6 @@ namespace Galsabex.Payments.Core.Streams
 			// The 20-day cap above keeps the timeout within int milliseconds for ReadTimeout and
 			// Monitor.TryEnter: 20 days is 1,728,000,000 ms, under Int32.MaxValue of 2,147,483,647
 			// (about 24.8 days).
-			int bytesLeft = minCount;
 
 			int bytesReceived = 0;
 			int bytesRead = 0;

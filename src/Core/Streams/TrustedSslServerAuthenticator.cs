@@ -26,10 +26,10 @@ namespace Galsabex.Payments.Core.Streams
 		public bool Authenticate(SecureStream validatingStream, object peerContext)
 		{
 			object[] peerInfo = (object[])peerContext;
-			X509Certificate2 serverCert = new X509Certificate2(((X509Certificate)peerInfo[1]));
+			X509Certificate2 serverCert = new X509Certificate2((X509Certificate)peerInfo[1]);
 			SslPolicyErrors ssErrors = (System.Net.Security.SslPolicyErrors)peerInfo[3];
 
-			bool bPeerStatus = ((int)ssErrors == 0 && (System.DateTime.Now >= serverCert.NotBefore) && (System.DateTime.Now <= serverCert.NotAfter));
+			bool bPeerStatus = (ssErrors == SslPolicyErrors.None && (System.DateTime.Now >= serverCert.NotBefore) && (System.DateTime.Now <= serverCert.NotAfter));
 
 			return bPeerStatus;
 		}

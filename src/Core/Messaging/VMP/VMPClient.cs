@@ -12,12 +12,12 @@ namespace Galsabex.Payments.Core.Messaging.VMP
     /// <summary>
     /// Summary description for VMPClient.
     /// </summary>
+    /// <remarks>
+    /// Every request path locks on the client itself, so requests never overlap and each reads
+    /// only its own reply from the shared stream.
+    /// </remarks>
     public class VMPClient : IDisposable
     {
-        /// <summary>
-        /// Every request path locks on this, so requests never overlap and each reads only its own
-        /// reply from the shared stream.
-        /// </summary>
         bool isWinCE_;
         bool enableAcks_ = false;
 
@@ -130,8 +130,8 @@ namespace Galsabex.Payments.Core.Messaging.VMP
         /// </summary>
         static void TestPort(int port)
         {
-            // Valid range is 1 to 65535 inclusive.
-            if ((port <= 0) || (port > 65535))
+            // Valid range is 1 to IPEndPoint.MaxPort (65535) inclusive.
+            if ((port <= 0) || (port > IPEndPoint.MaxPort))
             {
                 throw new ArgumentOutOfRangeException("port");
             }
@@ -207,8 +207,7 @@ namespace Galsabex.Payments.Core.Messaging.VMP
                         ByteArray headerData = header.WriteToBuffer();
                         try
                         {
-                            int bytesWritten;
-                            bytesWritten = stream_.Write(headerData, writeTimeout_);
+                            int bytesWritten = stream_.Write(headerData, writeTimeout_);
                             // A short write is treated as failure. The catch below drops the
                             // connection so the next call reconnects.
                             if (bytesWritten != headerData.Count)
@@ -247,7 +246,7 @@ namespace Galsabex.Payments.Core.Messaging.VMP
         public bool TestRoute(uint format, ByteArray request, TimeSpan timeout)
         {
             // Returns true only when a matching response carries exactly one byte with value 255.
-            bool best_effort_test = false;
+            bool routeIsLive = false;
             ByteArray response_data = null;
 
             lock (this)
@@ -285,9 +284,8 @@ namespace Galsabex.Payments.Core.Messaging.VMP
                             // share one budget. For example, with a 10 s timeout and a 2 s write,
                             // the read gets about 8 s.
                             DateTime end_time = (DateTime.Now + timeout);
-                            int bytesWritten;
                             // The write uses the caller's timeout, not writeTimeout_.
-                            bytesWritten = stream_.Write(hdr_data, timeout);
+                            int bytesWritten = stream_.Write(hdr_data, timeout);
                             if (bytesWritten != hdr_data.Count)
                             {
                                 throw new System.IO.IOException("incomplete write");
@@ -333,12 +331,12 @@ namespace Galsabex.Payments.Core.Messaging.VMP
                     // Any other payload length or value counts as a failed test.
                     if (response_data.Count == 1)
                     {
-                        best_effort_test = (response_data[0] == 255);
+                        routeIsLive = (response_data[0] == 255);
                     }
                 }
             }
 
-            return (best_effort_test);
+            return (routeIsLive);
 
         }
 
@@ -445,8 +443,7 @@ namespace Galsabex.Payments.Core.Messaging.VMP
                             // Same shared budget as in TestRoute. The remainder after the write is
                             // what the response wait receives.
                             DateTime end_time = DateTime.Now + timeout;
-                            int bytesWritten;
-                            bytesWritten = stream_.Write(data, timeout);
+                            int bytesWritten = stream_.Write(data, timeout);
                             if (bytesWritten != data.Count)
                             {
                                 throw new System.IO.IOException("incomplete write");
@@ -542,9 +539,8 @@ namespace Galsabex.Payments.Core.Messaging.VMP
             ClientResult result;
             try
             {
-                ByteArray data;
                 //	We're gonna insist that we read the whole thing here.
-                data = stream_.Read(count, timeout);
+                ByteArray data = stream_.Read(count, timeout);
                 if (data != null && data.Count == count)
                 {
                     result = new ClientResult(ClientResultType.Ok, data);
