@@ -198,14 +198,14 @@ namespace Galsabex.Payments.Core.Logging
             EventLevel level = (EventLevel) EventEncoder.GetInt(source, ref index);
             string description = EventEncoder.GetString(source, ref index);
             string theEvent = EventEncoder.GetString(source, ref index);
-            int ThreadID = EventEncoder.GetInt(source, ref index);
-            int ProcessID = EventEncoder.GetInt(source, ref index);
-            string HostName = EventEncoder.GetString(source, ref index);
+            int threadId = EventEncoder.GetInt(source, ref index);
+            int processId = EventEncoder.GetInt(source, ref index);
+            string hostName = EventEncoder.GetString(source, ref index);
 			
             Event e = new Event(time, type, level, description, theEvent);
-            e.threadId_ = ThreadID;
-            e.processId_ = ProcessID;
-            e.machine_ = HostName;
+            e.threadId_ = threadId;
+            e.processId_ = processId;
+            e.machine_ = hostName;
             return e;
         }
 

@@ -11,7 +11,7 @@ namespace Galsabex.Payments.Core.Logging
         public enum TypeID
         {
             /// <summary>
-            /// Written as the first byte of an encoded event and used by Eventfactory to dispatch,
+            /// Written as the first byte of an encoded event and used by EventFactory to dispatch,
             /// so existing values must not change.
             /// </summary>
             Simple = 0x00,

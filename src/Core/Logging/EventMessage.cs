@@ -76,9 +76,7 @@ namespace Galsabex.Payments.Core.Logging
       }
       public static int GetInt(byte[] data,ref int index)
       {
-         int intValue = -1;
-
-         intValue = (int)data[index];
+         int intValue = data[index];
          intValue |= data[index+1] << 8;
          intValue |= data[index+2] << 16;
          intValue |= data[index+3] << 24;

@@ -201,15 +201,12 @@ namespace Galsabex.Payments.Core.Logging
          try
          {
             int bodySize = msgFactory_.BodySize(rxBuffer_);
-            int copyIndex     = 0;
             if (IncludeHeaders)
             {
-               copyIndex            = currentRxBufferSize_;
                targetRxBufferSize_ += bodySize;
             }
             else
             {
-               copyIndex            = 0;
                currentRxBufferSize_ = 0;
                targetRxBufferSize_  = bodySize;
                rxBuffer_            = null;

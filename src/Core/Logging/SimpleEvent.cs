@@ -132,8 +132,7 @@ namespace Galsabex.Payments.Core.Logging
             EventLevel level = (EventLevel) EventEncoder.GetInt(source, ref index);
             string description = EventEncoder.GetString(source, ref index);
             string theEvent = EventEncoder.GetString(source, ref index);
-            SimpleEvent SimpleEvent = new SimpleEvent(time, type, level, description, theEvent);
-            return SimpleEvent;
+            return new SimpleEvent(time, type, level, description, theEvent);
         }
 
         private DateTime timeStamp_;

@@ -118,7 +118,7 @@ namespace Galsabex.Payments.Core.Logging
 				throw new ApplicationException("Configuration is missing a port");
 			}
 
-            if (this.port_ > 65535 || this.port_ <= 0) {
+            if (this.port_ > IPEndPoint.MaxPort || this.port_ <= 0) {
                 throw new ApplicationException("Configuration port value is invalid.");
             }
 

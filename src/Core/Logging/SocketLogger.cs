@@ -58,7 +58,7 @@ namespace Galsabex.Payments.Core.Logging
          if (socket.Socket.Connected)
          {
             logger_.LogInfo("New socket logger connection from '{0}' connecting to '{1}'",socket.RemoteEndPoint.ToString(),socket.LocalEndPoint.ToString());
-            ServerSocketLogger logger = new ServerSocketLogger(socket,this,logDirectory_,initialMessage_);
+            new ServerSocketLogger(socket,this,logDirectory_,initialMessage_);
          }
       }
       private void StopListening()
@@ -77,7 +77,7 @@ namespace Galsabex.Payments.Core.Logging
       }
       private void DropActiveLoggers()
       {
-         ArrayList loggersToDrop = new ArrayList();
+         ArrayList loggersToDrop;
          lock(activeLoggers_.SyncRoot)
          {
             loggersToDrop = new ArrayList(activeLoggers_.Values);

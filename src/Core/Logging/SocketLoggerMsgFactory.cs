@@ -60,7 +60,7 @@ namespace Galsabex.Payments.Core.Logging
                   object msgObject = null;
                   if ((index + dataLength) == count)
                   {
-                     msgObject = Eventfactory.FromBytes(body.SubArray(index,dataLength));
+                     msgObject = EventFactory.FromBytes(body.SubArray(index,dataLength));
                      eventMessage = new EventMessage(fileName,msgObject);
                   }
                   else

@@ -5,7 +5,7 @@ namespace Galsabex.Payments.Core.Logging
     /// <summary>
     /// Global factory for decoding event objects
     /// </summary>
-    internal abstract class Eventfactory
+    internal abstract class EventFactory
     {
         private static SimpleLogger logger_ = new SimpleLogger("EventFactory");
 		
