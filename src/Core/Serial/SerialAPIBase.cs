@@ -103,11 +103,11 @@ namespace Galsabex.Payments.Core.Serial
         /// <summary>
         /// -1 marks the port closed; Connected, Read and Write all test for it.
         /// </summary>
-        protected int hComm_	= -1;
+        protected int hComm_	= INVALID_HANDLE_VALUE;
 
         public bool Connected
         {
-            get { return hComm_ != -1; }
+            get { return hComm_ != INVALID_HANDLE_VALUE; }
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Galsabex.Payments.Core.Serial
 			}
 			// The final XOR with 0x03 has the same effect as including an ETX byte of 0x03 that
 			// was stripped above.
-			rc ^= 0x03;
+			rc ^= (byte)AsciiTable.Etx;
 
 			return rc;
 		}

@@ -118,7 +118,7 @@ namespace Galsabex.Payments.Core.Serial
 
 					// Error 13 means the driver rejected the requested settings, as opposed to the
 					// device being unavailable.
-					if(lastSysError == 13) // 0d hex - ERROR_INVALID_DATA
+					if(lastSysError == ERROR_INVALID_DATA)
 				    {
 						throw new SerialException("Comm port settings are invalid");	
 				    }
@@ -143,7 +143,7 @@ namespace Galsabex.Payments.Core.Serial
 			if(hComm_ != INVALID_HANDLE_VALUE)
 			{
 				CloseHandle(hComm_);
-				hComm_		   = -1; 
+				hComm_		   = INVALID_HANDLE_VALUE; 
 			}
 		}
 
@@ -270,11 +270,11 @@ namespace Galsabex.Payments.Core.Serial
         /// Open the serial port for read.
         /// </summary>
         /// <returns>Returns the handle of the serial object. INVALID_HANDLE_VALUE if it failed.</returns>
-        protected IntPtr CreateFile(string FileName)
+        protected IntPtr CreateFile(string fileName)
         {
             // Share mode 0 asks for exclusive access, so opening a port already in use fails.
-            return CreateFile(FileName,
-                                (uint)GENERIC_READ | (uint)GENERIC_WRITE,
+            return CreateFile(fileName,
+                                GENERIC_READ | GENERIC_WRITE,
                                 0,
                                 IntPtr.Zero,
                                 OPEN_EXISTING,

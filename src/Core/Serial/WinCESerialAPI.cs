@@ -70,7 +70,7 @@ namespace Galsabex.Payments.Core.Serial
 			    {
 				    uint lastSysError = GetLastError();
 
-					if(lastSysError == 13) // 0d hex - ERROR_INVALID_DATA
+					if(lastSysError == ERROR_INVALID_DATA)
 				    {
 					    throw new SerialException("Serial port settings are invalid");	
 				    }
@@ -95,7 +95,7 @@ namespace Galsabex.Payments.Core.Serial
 			if(hComm_ != INVALID_HANDLE_VALUE)
 			{
 				CloseHandle(hComm_);
-				hComm_		   = -1; 
+				hComm_		   = INVALID_HANDLE_VALUE; 
 			}
 		}
 
@@ -184,11 +184,11 @@ namespace Galsabex.Payments.Core.Serial
 		/// Open the serial port for read.
 		/// </summary>
 		/// <returns>Returns the handle of the serial object. INVALID_HANDLE_VALUE if it failed.</returns>
-		protected IntPtr CreateFile(string FileName)
+		protected IntPtr CreateFile(string fileName)
 		{
             // Share mode 0 asks for exclusive access, so opening a port already in use fails.
-            return CreateFile(FileName,
-                                (uint)GENERIC_READ | (uint)GENERIC_WRITE,
+            return CreateFile(fileName,
+                                GENERIC_READ | GENERIC_WRITE,
                                 0,
                                 IntPtr.Zero,
                                 OPEN_EXISTING,

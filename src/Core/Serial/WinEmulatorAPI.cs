@@ -21,7 +21,7 @@ namespace Galsabex.Payments.Core.Serial
 
         public void Close()
         {
-            hComm_ = -1;
+            hComm_ = INVALID_HANDLE_VALUE;
         }
 
         // Read bytes from serial
@@ -38,7 +38,7 @@ namespace Galsabex.Payments.Core.Serial
 
         public int Write(byte[] writeBytes)
         {
-            if (hComm_ != -1)
+            if (hComm_ != INVALID_HANDLE_VALUE)
             {
                 ByteArray ba = new ByteArray(writeBytes);
 
@@ -58,24 +58,24 @@ namespace Galsabex.Payments.Core.Serial
                 }
                 else if (s.ToLower() == "nak")
                 {
-                    responseBa_ = new ByteArray((byte)NAK);
+                    responseBa_ = new ByteArray(NAK);
                 }
-                else if (ba.Equals(new byte[] { (byte)ACK }))
+                else if (ba.Equals(new byte[] { ACK }))
                 {
                     // Do 'hardware ack'
                 }
                 else if (s.ToLower() == "ackrequest")
                 {
-                    responseBa_ = new ByteArray((byte)ACK);
+                    responseBa_ = new ByteArray(ACK);
                 }
                 else
                 {
                     // Reply to a command
                     responseBa_ = new ByteArray();
-                    responseBa_.Append((byte)ACK);
-                    responseBa_.Append((byte)STX);
+                    responseBa_.Append(ACK);
+                    responseBa_.Append(STX);
                     responseBa_.Append(ba);
-                    responseBa_.Append((byte)ETX);
+                    responseBa_.Append(ETX);
                     responseBa_.Append(SerialPortUtils.CalculateLrc(ba));
                 }
             }
@@ -125,7 +125,7 @@ namespace Galsabex.Payments.Core.Serial
             }
         }
 
-        protected IntPtr CreateFile(string FileName)
+        protected IntPtr CreateFile(string fileName)
         {
             return IntPtr.Zero;
         }
