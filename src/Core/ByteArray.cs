@@ -64,7 +64,7 @@ namespace Galsabex.Payments.Core
 		/// <param name="str"></param>
 		/// <returns></returns>
 		public static ByteArray Parse(string str) {
-			int ix, jx, d, k;
+			int byteIndex, highNibble, d;
 			// Upper-casing first lets the digits a-f pass the 'A'..'F' range check below.
 			string hex = str.ToUpper();
 			int len = hex.Length;
@@ -79,10 +79,10 @@ namespace Galsabex.Payments.Core
 			}
 			ByteArray r = new ByteArray(len / 2, 0);
 			for (int i = 0; i < len; i++) {
-				ix = i / 2;
-				// jx is 1 for even i, which fills the high nibble of byte i/2, and 0 for odd i,
+				byteIndex = i / 2;
+				// highNibble is 1 for even i, which fills the high nibble of byte i/2, and 0 for odd i,
 				// which fills the low nibble.
-				jx = (i + 1) % 2;
+				highNibble = (i + 1) % 2;
 				d = hex[i];  // get an hex digit
 				if (d >= '0' && d <= '9') {
 					d -= '0';
@@ -98,10 +98,10 @@ namespace Galsabex.Payments.Core
 				if (d < 0 || d > 15) {
 					throw new ApplicationException("out-of-range hex digit");
 				}
-				if (jx != 0) {
-					r[ix] = (byte) (r[ix] | ((d << 4) & 0xF0));
+				if (highNibble != 0) {
+					r[byteIndex] = (byte) (r[byteIndex] | ((d << 4) & 0xF0));
 				} else {
-					r[ix] = (byte) (r[ix] | d);
+					r[byteIndex] = (byte) (r[byteIndex] | d);
 				}
 			}
 			return r;

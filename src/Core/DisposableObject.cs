@@ -153,8 +153,7 @@ namespace Galsabex.Payments.Core
                 if (!counts_.ContainsKey(type))
                     counts_.Add(type, 0);
 
-                int count = (int)counts_[type];
-                counts_[type] = count - 1;
+                counts_[type]--;
             }
         }
 

@@ -92,14 +92,14 @@ namespace Galsabex.Payments.Core
 			// The overall deadline is fixed here; an empty queue after a wake-up only waits for
 			// the time that is left.
 			DateTime endTime = System.DateTime.Now.Add(timeout);
-			TimeSpan calisedTimeout = timeout;
+			TimeSpan remainingTimeout = timeout;
 
 			//We must keep looping while we haven't identified an object from the queue
 			do
 			{
 				// Another consumer may have emptied the queue between the signal and taking the
 				// lock, so the count is checked again.
-				if (notEmptyEvent_.WaitOne(calisedTimeout, false))
+				if (notEmptyEvent_.WaitOne(remainingTimeout, false))
 				{
 					//Get on with emptying the queue
 					lock (queue_)
@@ -120,8 +120,8 @@ namespace Galsabex.Payments.Core
 						}
 						else
 						{
-							calisedTimeout = (endTime - System.DateTime.Now);
-							if(calisedTimeout.Ticks <= 0)
+							remainingTimeout = (endTime - System.DateTime.Now);
+							if(remainingTimeout.Ticks <= 0)
 							{
 								loopAgain = false;						
 							}

@@ -12,11 +12,11 @@ namespace Galsabex.Payments.Core.DeviceIndependent
       {
          get 
          { 
-            String CodeBase = Assembly.GetExecutingAssembly().GetName().CodeBase;
-            CodeBase = CodeBase.Replace ( "file:///", "" );
-            CodeBase = Path.GetDirectoryName ( CodeBase );
+            String codeBase = Assembly.GetExecutingAssembly().GetName().CodeBase;
+            codeBase = codeBase.Replace ( "file:///", "" );
+            codeBase = Path.GetDirectoryName ( codeBase );
 
-            return CodeBase;
+            return codeBase;
          }
       }
 

@@ -101,9 +101,9 @@ namespace Galsabex.Payments.Core.DeviceIndependent
 				WindowsIdentity identity = WindowsIdentity.GetCurrent();
 				if (identity != null)
 				{
-					WindowsPrincipal principle = new WindowsPrincipal(identity);
+					WindowsPrincipal principal = new WindowsPrincipal(identity);
 					// Any failure, including having no identity, counts as not in the role.
-					permission = principle.IsInRole(role);				
+					permission = principal.IsInRole(role);				
 				}
 				else
 				{

@@ -15,8 +15,8 @@ namespace Galsabex.Payments.Core.Testing
       {
       }
 
-      public static ExceptionSimulator BeginAccept = new ExceptionSimulator ( new SocketException ( 10055 ) );
-      public static ExceptionSimulator EndAccept = new ExceptionSimulator ( new SocketException ( 10058 ) );
+      public static ExceptionSimulator BeginAccept = new ExceptionSimulator ( new SocketException ( (int)SocketError.NoBufferSpaceAvailable ) );
+      public static ExceptionSimulator EndAccept = new ExceptionSimulator ( new SocketException ( (int)SocketError.Shutdown ) );
 
    }
 }
