@@ -270,7 +270,6 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
       if (!managerInitialised_ && !printerInitialised_ && (threadPool_ == null))
       {
         #region Validate parameters
-        Exception exError;
         // Without a client name the config server is asked for this machine's host name.
         if (clientName == null)
         {
@@ -280,8 +279,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
           }
           catch (Exception ex)
           {
-            exError = ex;
-            throw new ApplicationException("Could not retrieve this computer's host name.", exError);
+            throw new ApplicationException("Could not retrieve this computer's host name.", ex);
           }
         }
         if (configHostOrIP == null)
@@ -309,8 +307,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
         }
         catch (Exception ex)
         {
-          exError = ex;
-          throw new ApplicationException("Failed to retrieve the configuration from the Terminal Server.", exError);
+          throw new ApplicationException("Failed to retrieve the configuration from the Terminal Server.", ex);
         }
 
         XmlDocument doc = new XmlDocument();
@@ -320,8 +317,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
         }
         catch (Exception ex)
         {
-          exError = ex;
-          throw new ApplicationException("Invalid configuration received from the Terminal Server.", exError);
+          throw new ApplicationException("Invalid configuration received from the Terminal Server.", ex);
         }
         #endregion
 
@@ -338,8 +334,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
           }
           catch (Exception ex)
           {
-            exError = ex;
-            throw new ApplicationException("Failed to retrieve the default configuration from the Terminal Server.", exError);
+            throw new ApplicationException("Failed to retrieve the default configuration from the Terminal Server.", ex);
           }
           try
           {
@@ -347,8 +342,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
           }
           catch (Exception ex)
           {
-            exError = ex;
-            throw new ApplicationException("Invalid default configuration received from the Terminal Server.", exError);
+            throw new ApplicationException("Invalid default configuration received from the Terminal Server.", ex);
           }
 
         }
@@ -508,23 +502,23 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
               if (chNode.Name == "scaling")
               {
                 // The file always uses a dot as decimal separator, whatever the current culture.
-                scale = double.Parse(chNode.InnerText.ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                scale = double.Parse(chNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
               }
               else if (chNode.Name == "touchscreen")
               {
-                isTouchscreen = bool.Parse(chNode.InnerText.ToString());
+                isTouchscreen = bool.Parse(chNode.InnerText);
               }
               else if (chNode.Name == "forcefocus")
               {
-                forceFocus = bool.Parse(chNode.InnerText.ToString());
+                forceFocus = bool.Parse(chNode.InnerText);
               }
               else if (chNode.Name == "x-pos")
               {
-                defaultXPosition = (HorizontalLocation)Galsabex.Payments.Core.DeviceIndependent.Enum.Parse(typeof(HorizontalLocation), chNode.InnerText.ToString());
+                defaultXPosition = (HorizontalLocation)Galsabex.Payments.Core.DeviceIndependent.Enum.Parse(typeof(HorizontalLocation), chNode.InnerText);
               }
               else if (chNode.Name == "y-pos")
               {
-                defaultYPosition = (VerticalLocation)Galsabex.Payments.Core.DeviceIndependent.Enum.Parse(typeof(VerticalLocation), chNode.InnerText.ToString());
+                defaultYPosition = (VerticalLocation)Galsabex.Payments.Core.DeviceIndependent.Enum.Parse(typeof(VerticalLocation), chNode.InnerText);
               }
               else
               {
@@ -549,7 +543,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
     }
     /// Finds a Xml node satisfying <paramref name="NodeName"/> that is a child of a given node.
     ///
-    private static XmlNode FindNode(XmlNode parentNode, string NodeName)
+    private static XmlNode FindNode(XmlNode parentNode, string nodeName)
     {
       XmlNode retNode = null;
       // Only direct children are searched and the first matching element is returned; null when
@@ -558,7 +552,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
       {
         if (chNode.NodeType == XmlNodeType.Element)
         {
-          if (chNode.Name == NodeName)
+          if (chNode.Name == nodeName)
           {
             retNode = chNode;
             break;

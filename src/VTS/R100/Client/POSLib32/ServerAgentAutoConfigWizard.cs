@@ -68,8 +68,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
 					ConfigurationStep nextConfigurationStep = (DialogConfigRequired(defaults)) ?
 						ConfigurationStep.DialogParameters : NextStep(ConfigurationStep.DialogParameters, defaults);
 
-					bool contniueProcessing = true;
-					while (contniueProcessing)
+					bool continueProcessing = true;
+					while (continueProcessing)
 					{
 						switch (nextConfigurationStep)
 						{
@@ -331,17 +331,17 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
 
 							case ConfigurationStep.CompletedOk:
 								returnValue = currentConfig;
-								contniueProcessing = false;
+								continueProcessing = false;
 								break;
 
 
 							case ConfigurationStep.Failure:
-								contniueProcessing = false;
+								continueProcessing = false;
 								break;
 
 
 							default:
-								contniueProcessing = false;
+								continueProcessing = false;
 								break;
 						}
 					}
@@ -496,7 +496,6 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32
 		/// </summary>
 		private static bool PrintTestPage(IPrinter printer)
 		{
-			string NewLine = System.Environment.NewLine;
 			bool printedOk = false;
 			try
 			{

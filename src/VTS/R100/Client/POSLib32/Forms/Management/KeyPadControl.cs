@@ -34,7 +34,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Management
 				Button button = new Button();
 				// Each button takes a 32 pixel cell with 2 pixels of margin; index 4 ("5") lands
 				// in row 1, column 1, at Top 34 and Left 34.
-				button.Top = ((int) (i/3))*32+2;
+				button.Top = (i/3)*32+2;
 				button.Left = (i%3)*32+2;
 				button.Width = 30;
 				button.Height = 30;

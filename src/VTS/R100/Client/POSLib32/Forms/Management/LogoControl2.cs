@@ -103,11 +103,11 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Management
         private void InitializeComponent()
         {
             this.Name = "LogoControl2";
-            this.Resize += new System.EventHandler(this.LogoForm_Resize);
+            this.Resize += new System.EventHandler(this.LogoControl2_Resize);
             this.Load += new System.EventHandler(this.LogoControl2_Load);
         }
 
-        private void LogoForm_Resize(object sender, EventArgs e)
+        private void LogoControl2_Resize(object sender, EventArgs e)
         {
 
             // When the control is narrower than the left image, that image is hidden and the
@@ -122,7 +122,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Management
             }
             else
             {
-                leftImage_.Visible = false; ;
+                leftImage_.Visible = false;
                 backgroundImage_.Left = 0;
                 backgroundImage_.Width = ClientSize.Width;
                 showLeft_ = false;

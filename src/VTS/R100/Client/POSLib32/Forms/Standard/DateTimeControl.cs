@@ -80,7 +80,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 				}
 			}
 			catch { result = false; }
-			error_.Visible = (result) ? false : true;
+			error_.Visible = !result;
 			return result;
 		}
 
@@ -324,21 +324,21 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 		private void textBox_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{ 
 			TextBox tb = (TextBox)sender;
-			Regex re1 = new Regex(@"^\d*$");
-			if (re1.IsMatch(e.KeyChar.ToString()))
+			Regex digitsOnly = new Regex(@"^\d*$");
+			if (digitsOnly.IsMatch(e.KeyChar.ToString()))
 			{
-				string str0 = tb.Text;
+				string oldText = tb.Text;
 				// A digit is only accepted below MaxLength, unless text is selected, since the
 				// typed digit then replaces the selection and the length cannot grow.
-				if (str0.Length < tb.MaxLength || tb.SelectionLength > 0)
+				if (oldText.Length < tb.MaxLength || tb.SelectionLength > 0)
 				{
                     int start = tb.SelectionStart;
 					int selectLength = tb.SelectionLength;
-					string str1 = str0.Substring(0, tb.SelectionStart);
+					string beforeSel = oldText.Substring(0, tb.SelectionStart);
 					// Text after the selection is kept, so typing "5" over the selected "1" in
 					// "12" gives "52".
-					string str2 = str0.Substring(start+selectLength, tb.Text.Length - (start+selectLength));
-					tb.Text = str1 + e.KeyChar.ToString() + str2;
+					string afterSel = oldText.Substring(start+selectLength, tb.Text.Length - (start+selectLength));
+					tb.Text = beforeSel + e.KeyChar.ToString() + afterSel;
 					tb.SelectionStart = start + 1;
 				}
 			}

@@ -21,12 +21,12 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 		}
 		// Prevent flicker by using an off-screen graphics object on which to draw and then to write the
 		// entire bitmap at once to the screen
-		private Bitmap m_bmpOffscreen_ = null;
+		private Bitmap offscreenBitmap_ = null;
 		protected override void Dispose ( bool disposing )
 		{
-			if ( m_bmpOffscreen_ != null )
+			if ( offscreenBitmap_ != null )
 			{
-				m_bmpOffscreen_.Dispose ();
+				offscreenBitmap_.Dispose ();
 			}
 			base.Dispose ( disposing );
 		}
@@ -57,14 +57,14 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 		{
 			// Prevent flicker by using an off-screen graphics object on which to draw and then to write the
 			// entire bitmap at once to the screen
-			if ( m_bmpOffscreen_ == null )
+			if ( offscreenBitmap_ == null )
 			{
 				// The off-screen bitmap is made at the client size of the first paint and kept.
 				// Later resizes do not recreate it.
-				m_bmpOffscreen_ = new Bitmap ( this.ClientSize.Width, this.ClientSize.Height );
+				offscreenBitmap_ = new Bitmap ( this.ClientSize.Width, this.ClientSize.Height );
 			}
 
-			Graphics lGraphics = Graphics.FromImage ( m_bmpOffscreen_ );
+			Graphics lGraphics = Graphics.FromImage ( offscreenBitmap_ );
 			lGraphics.Clear ( this.BackColor );
 
 			// Button border is (for neatness ) similar to label border
@@ -128,7 +128,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 				lGraphics.DrawRectangle ( new Pen ( Color.Black ), border );
 			}
 			lGraphics.Dispose ();
-			e.Graphics.DrawImage ( m_bmpOffscreen_, 0, 0 );
+			e.Graphics.DrawImage ( offscreenBitmap_, 0, 0 );
 			base.OnPaint ( e );
 		}
 

@@ -305,9 +305,6 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
          lastIndex_ = firstIndex_;
          firstIndex_ = firstIndex_ - defaultItemCount_ + 1;
 
-         // Reset selection
-         int currentSelectedItem = firstIndex_;
-
          AssignLabels ( firstIndex_ );
          ArrowVisibility ();
 
@@ -332,9 +329,6 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
          {
             lastIndex_ = dialog_.Items.Count - 1;
          }
-
-         // Reset selection
-         int currentSelectedItem = firstIndex_;
 
          AssignLabels ( firstIndex_ );
          ArrowVisibility ();

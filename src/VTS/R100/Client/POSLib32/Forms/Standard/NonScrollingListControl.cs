@@ -159,16 +159,16 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 				if (cury >= maxy)
 					maxy = cury + 25;
 
-				ClickableLabel newExtraEntryLabel = new ClickableLabel(dataFont);
-				newExtraEntryLabel.TabStop = false;
-				newExtraEntryLabel.BackColor = SystemColors.Control;
-				newExtraEntryLabel.BorderStyle = BorderStyle.FixedSingle;
-				newExtraEntryLabel.Location = new Point(curx, cury);
-				newExtraEntryLabel.Size = new System.Drawing.Size(150, 24);
-				newExtraEntryLabel.LabelClick += new EventHandler(label_LabelClick);
-				newExtraEntryLabel.DoubleClick += new EventHandler(label_DoubleClick);
+				ClickableLabel itemLabel = new ClickableLabel(dataFont);
+				itemLabel.TabStop = false;
+				itemLabel.BackColor = SystemColors.Control;
+				itemLabel.BorderStyle = BorderStyle.FixedSingle;
+				itemLabel.Location = new Point(curx, cury);
+				itemLabel.Size = new System.Drawing.Size(150, 24);
+				itemLabel.LabelClick += new EventHandler(label_LabelClick);
+				itemLabel.DoubleClick += new EventHandler(label_DoubleClick);
 
-				currentItems_.Add(newExtraEntryLabel);
+				currentItems_.Add(itemLabel);
 
 				// After markYAt labels the next label starts at the top of the next column, 155
 				// pixels to the right.

@@ -9,8 +9,6 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 	/// </summary>
 	internal class PanelBorderControl : System.Windows.Forms.UserControl
 	{
-		private Graphics gxOff_;
-
 		public PanelBorderControl()
 		{
 			// This call is required by the Windows.Forms Designer.
@@ -41,11 +39,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 			// One pixel is taken off width and height because DrawRectangle covers the far edge,
 			// so the full size would clip the right and bottom lines.
 			Rectangle r = new Rectangle(0, 0, Width-1, Height-1);
-			// The Graphics belongs to this paint event only and must not be used after OnPaint
-			// returns.
-			gxOff_ = e.Graphics;
 			using (Pen pen = new Pen(Color.Black))
-				gxOff_.DrawRectangle(pen, r);
+				e.Graphics.DrawRectangle(pen, r);
 		}
 	}
 }

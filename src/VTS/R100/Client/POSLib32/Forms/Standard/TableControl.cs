@@ -198,8 +198,8 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 					{
 						ListViewItem.ListViewSubItem cell = new ListViewItem.ListViewSubItem(row, cellText);
 
-						cell.ForeColor = this.GetForeColor(arrayCell.Style);;
-						cell.BackColor = this.GetBackColor(arrayCell.Style);;
+						cell.ForeColor = this.GetForeColor(arrayCell.Style);
+						cell.BackColor = this.GetBackColor(arrayCell.Style);
 
 						row.SubItems.Add(cell);
 					}
@@ -275,7 +275,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 					{
 						ListViewItem.ListViewSubItem cell = new ListViewItem.ListViewSubItem(row, cellText);
 
-						cell.ForeColor = this.GetForeColor(arrayCell.Style);;
+						cell.ForeColor = this.GetForeColor(arrayCell.Style);
 						cell.BackColor = this.GetBackColor(arrayCell.Style);
 
 						row.SubItems.Add(cell);
@@ -312,7 +312,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 
 				col = 0;
 
-				float newTotalWidth = (float)Width;
+				float newTotalWidth = Width;
 
 				foreach (object header in dialog.Headers)
 				{
@@ -353,7 +353,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
 					}
 				}
 
-				float newTotalWidth = (float)(Width) -  objectWidth;
+				float newTotalWidth = Width -  objectWidth;
 
 				int col = 0;
 
