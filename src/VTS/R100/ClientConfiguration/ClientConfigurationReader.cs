@@ -24,8 +24,7 @@ namespace Galsabex.Payments.VTS.R100.ClientConfiguration
 			{
                 using (Galsabex.Payments.Core.Messaging.VMP.VMPClient vmpClient = new Galsabex.Payments.Core.Messaging.VMP.VMPClient(this.address_, this.port_))
                 {
-                    Galsabex.Payments.Core.ByteArray requestMessage;
-                    requestMessage = this.MakeReadApplicationRequest(client, application);
+                    Galsabex.Payments.Core.ByteArray requestMessage = this.MakeReadApplicationRequest(client, application);
 
                     configBytes = vmpClient.SendRequest(0, requestMessage, System.TimeSpan.FromSeconds(5.0));
                     if (configBytes != null)
@@ -49,8 +48,7 @@ namespace Galsabex.Payments.VTS.R100.ClientConfiguration
 		{
 			string fullReq = string.Format("<configrequest><operation name=\"readconfig\" client=\"{0}\" application=\"{1}\" /></configrequest>", System.Security.SecurityElement.Escape(client), System.Security.SecurityElement.Escape(application));
 			
-			Galsabex.Payments.Core.ByteArray request;
-			request = new Galsabex.Payments.Core.ByteArray();
+			Galsabex.Payments.Core.ByteArray request = new Galsabex.Payments.Core.ByteArray();
 			request.Append(System.Text.Encoding.ASCII.GetBytes(fullReq));
 			
 			return (request);

@@ -85,13 +85,13 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
                headerVersionMajor = Int32.Parse ( signature.Substring ( 4, 2 ) );
 
                // 1.11 = 12 , 1.90 = 21
-               if ( ( headerVersionMajor >= 12 ) && ( headerVersionMajor <= 0x15 ) )
+               if ( ( headerVersionMajor >= 12 ) && ( headerVersionMajor <= 21 ) )
                {
                   try
                   {
                      // Example: "00000042" gives 42. A parsed negative value is caught by the
                      // check below.
-                     length = Int32.Parse ( Encoding.ASCII.GetString ( header.Bytes, 7, 8 ) );
+                     length = Int32.Parse ( Encoding.ASCII.GetString ( header.Bytes, 7, HeaderLengthFieldSize ) );
                   }
                   catch
                   {

@@ -83,31 +83,31 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
         {
             try
             {
-                XmlNode xnode1 = node.FirstChild["terminal-name"];
-                terminalName_ = xnode1.InnerText;
+                XmlNode terminalNameNode = node.FirstChild["terminal-name"];
+                terminalName_ = terminalNameNode.InnerText;
 
-                XmlNode xnode2 = node.FirstChild["pos-label"];
-                posLabel_ = xnode2.InnerText;
+                XmlNode posLabelNode = node.FirstChild["pos-label"];
+                posLabel_ = posLabelNode.InnerText;
 
                 // vtfs-version takes precedence over version. If neither is present, version_
                 // keeps its default of "3.1".
-                XmlNode xnode3 = node.FirstChild["vtfs-version"];
-                if (xnode3 == null)
+                XmlNode versionNode = node.FirstChild["vtfs-version"];
+                if (versionNode == null)
                 {
-                    xnode3 = node.FirstChild["version"];
-                    if (xnode3 != null) version_ = xnode3.InnerText;
+                    versionNode = node.FirstChild["version"];
+                    if (versionNode != null) version_ = versionNode.InnerText;
                 }
-                else version_ = xnode3.InnerText;
+                else version_ = versionNode.InnerText;
 
                 // Only direct children are matched, by exact element name. A repeated name is
                 // added again, and NameValueCollection then joins its values.
                 ArrayList sessionArgList = SelectNodes(node.FirstChild, "session-arg");
                 string name, val;
-                foreach (XmlNode xnode4 in sessionArgList)
+                foreach (XmlNode sessionArgNode in sessionArgList)
                 {
                     // A session-arg element without a name attribute throws here.
-                    name = xnode4.Attributes["name"].Value.ToString();
-                    val = xnode4.InnerText;
+                    name = sessionArgNode.Attributes["name"].Value;
+                    val = sessionArgNode.InnerText;
                     sessionArg_.Add(name, val);
                 }
             }
@@ -168,9 +168,9 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
         /// <returns></returns>
         public override VTSLinkResponse CreateResponse()
         {
-            VTSLinkStartSessionResponse rp = new VTSLinkStartSessionResponse();
-            rp.RequestID = this.RequestID;
-            return rp;
+            VTSLinkStartSessionResponse response = new VTSLinkStartSessionResponse();
+            response.RequestID = this.RequestID;
+            return response;
         }
         /// <summary>
         /// Name of the terminal that this vending POS is running on. For example: "Port 3", "kitchen POS", "Demo Terminal".
@@ -276,9 +276,9 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
         /// <returns></returns>
         public override VTSLinkResponse CreateResponse()
         {
-            VTSLinkPingResponse rp = new VTSLinkPingResponse();
-            rp.RequestID = this.RequestID;
-            return rp;
+            VTSLinkPingResponse response = new VTSLinkPingResponse();
+            response.RequestID = this.RequestID;
+            return response;
         }
         public bool HasLifetime
         {
@@ -359,9 +359,9 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
         /// <returns></returns>
         public override VTSLinkResponse CreateResponse()
         {
-            VTSLinkPrintReceiptResponse rp = new VTSLinkPrintReceiptResponse();
-            rp.RequestID = this.RequestID;
-            return rp;
+            VTSLinkPrintReceiptResponse response = new VTSLinkPrintReceiptResponse();
+            response.RequestID = this.RequestID;
+            return response;
         }
         public string ReceiptData
         {
@@ -404,9 +404,9 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
         /// <returns></returns>
         public override VTSLinkResponse CreateResponse()
         {
-            VTSLinkCancelDialogResponse rp = new VTSLinkCancelDialogResponse();
-            rp.RequestID = this.RequestID;
-            return rp;
+            VTSLinkCancelDialogResponse response = new VTSLinkCancelDialogResponse();
+            response.RequestID = this.RequestID;
+            return response;
         }
     }
 
@@ -461,7 +461,7 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
             // Ten million ticks is one second, so a span counts as normal only when it is positive
             // and at least one second below TimeSpan.MaxValue. Both zero and the default MaxValue
             // lifetime of a ping count as "not set" and are left out of the XML.
-            return (span.Ticks > 0 && span.Ticks <= TimeSpan.MaxValue.Ticks - 10000000);
+            return (span.Ticks > 0 && span.Ticks <= TimeSpan.MaxValue.Ticks - TimeSpan.TicksPerSecond);
         }
         /// <summary>
         /// The string comes from double.ToString() with the current culture, so the decimal
@@ -479,10 +479,10 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
             // Spans in the last second before TimeSpan.MaxValue are written as MaxValue less one
             // second (10,000,000 ticks), so every span in that top second gives the same seconds
             // string.
-            if (span.Ticks > TimeSpan.MaxValue.Ticks - 10000000)
+            if (span.Ticks > TimeSpan.MaxValue.Ticks - TimeSpan.TicksPerSecond)
             {
-                TimeSpan yearLessASecond = TimeSpan.FromTicks(TimeSpan.MaxValue.Ticks - 10000000);
-                return yearLessASecond.TotalSeconds.ToString();
+                TimeSpan maxLessASecond = TimeSpan.FromTicks(TimeSpan.MaxValue.Ticks - TimeSpan.TicksPerSecond);
+                return maxLessASecond.TotalSeconds.ToString();
             }
             else
             {
@@ -689,7 +689,7 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
             //Issue-SPLUS-1: Pipa will get unknown value error if DialogIcon.None. therefore Don't add icon node if the value is none.
             if (this.icon_.ToString() != "None")
             {
-                showMessageDialogXmlStr += "<icon>" + ((IconType)(this.icon_)).ToString() + "</icon>";
+                showMessageDialogXmlStr += "<icon>" + this.icon_.ToString() + "</icon>";
             }
 
             //Indicator.
@@ -714,9 +714,9 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
         /// <returns></returns>
         public override VTSLinkResponse CreateResponse()
         {
-            VTSLinkDialogResponse rp = new VTSLinkDialogResponse();
-            rp.RequestID = this.RequestID;
-            return rp;
+            VTSLinkDialogResponse response = new VTSLinkDialogResponse();
+            response.RequestID = this.RequestID;
+            return response;
         }
 
         public override POSDialog CreateDialog()
@@ -816,22 +816,22 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
         /// </summary>
         public VTSLinkCardSwipeDialogRequest(){}
 
-        public VTSLinkCardSwipeDialogRequest(string requestID, string dialogTitle, PromptInfo promptInfo, bool ManualPANEntry,TimeSpan timeOut)
+        public VTSLinkCardSwipeDialogRequest(string requestID, string dialogTitle, PromptInfo promptInfo, bool manualPANEntry,TimeSpan timeOut)
         {
             this.RequestID = requestID;
             this.title_ = dialogTitle;
             this.promptInfo_ = promptInfo;
-            this.allowManPAN_ = ManualPANEntry;
+            this.allowManPAN_ = manualPANEntry;
             this.timeOut_ = timeOut;
         }
 
-        public VTSLinkCardSwipeDialogRequest(string requestID, string dialogTitle, PromptInfo promptInfo, bool ManualPANEntry,
+        public VTSLinkCardSwipeDialogRequest(string requestID, string dialogTitle, PromptInfo promptInfo, bool manualPANEntry,
             BeepInfo beep, TimeSpan timeOut)
         {
             this.RequestID = requestID;
             this.title_ = dialogTitle;
             this.promptInfo_ = promptInfo;
-            this.allowManPAN_ = ManualPANEntry;
+            this.allowManPAN_ = manualPANEntry;
             this.beepInfo_ = beep;
             this.timeOut_ = timeOut;
         }
@@ -842,30 +842,30 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
             {
                 // The same parse order as the message dialog, with allow-man-PAN between prompt
                 // and beep. There are no buttons, icon or indicator.
-                XmlNode showmessagedialogNode = node.FirstChild;
-                title_ = showmessagedialogNode["title"].InnerText;
+                XmlNode cardSwipeDialogNode = node.FirstChild;
+                title_ = cardSwipeDialogNode["title"].InnerText;
 
-                XmlNode showmessagepromptNode = showmessagedialogNode["prompt"];
-                string prompttext = showmessagepromptNode["text"].InnerText;
+                XmlNode promptNode = cardSwipeDialogNode["prompt"];
+                string prompttext = promptNode["text"].InnerText;
                 string summarytext = null;
-                if (showmessagepromptNode["summary-text"] != null)
+                if (promptNode["summary-text"] != null)
                 {
-                    summarytext = showmessagepromptNode["summary-text"].InnerText;
+                    summarytext = promptNode["summary-text"].InnerText;
                 }
-                TextAlignment align = AlignText.GetAlignmentEnum(showmessagepromptNode["align"].InnerText);
-                string type = showmessagepromptNode["type"].InnerText;
+                TextAlignment align = AlignText.GetAlignmentEnum(promptNode["align"].InnerText);
+                string type = promptNode["type"].InnerText;
                 PromptInfo prompt = new PromptInfo(prompttext, summarytext, align, type);
                 promptInfo_ = prompt;
 
                 // allow-man-PAN is required and must parse as a Boolean, such as "True" or
                 // "false".
-                allowManPAN_ = Boolean.Parse(showmessagedialogNode["allow-man-PAN"].InnerText);
+                allowManPAN_ = Boolean.Parse(cardSwipeDialogNode["allow-man-PAN"].InnerText);
 
-                BeepInfo beep = VTSLinkDialogRequest.BeepInfoFromXml(showmessagedialogNode["beep"]);
+                BeepInfo beep = VTSLinkDialogRequest.BeepInfoFromXml(cardSwipeDialogNode["beep"]);
                 if (beep != null) beepInfo_ = beep;
 
                 //timeout
-                string timeoutInnerText = showmessagedialogNode["timeout"].InnerText;
+                string timeoutInnerText = cardSwipeDialogNode["timeout"].InnerText;
                 timeOut_ = TimeSpan.FromSeconds(double.Parse(timeoutInnerText));
             }
             catch
@@ -902,9 +902,9 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
         /// <returns></returns>
         public override VTSLinkResponse CreateResponse()
         {
-            VTSLinkDialogResponse rp = new VTSLinkDialogResponse();
-            rp.RequestID = this.RequestID;
-            return rp;
+            VTSLinkDialogResponse response = new VTSLinkDialogResponse();
+            response.RequestID = this.RequestID;
+            return response;
         }
 
         #region ToDialog

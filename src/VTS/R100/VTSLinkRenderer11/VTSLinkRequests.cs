@@ -101,9 +101,9 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
 
 					// Sizes must be plain integers; an empty minsize or maxsize element fails the
 					// whole message.
-					int minFieldLength = int.Parse(fieldNode["minsize"].InnerText.ToString());
+					int minFieldLength = int.Parse(fieldNode["minsize"].InnerText);
 
-					int maxFieldLength = int.Parse(fieldNode["maxsize"].InnerText.ToString());
+					int maxFieldLength = int.Parse(fieldNode["maxsize"].InnerText);
 
 					string defaultString = fieldNode["default"].InnerText;
 
@@ -608,9 +608,6 @@ namespace Galsabex.Payments.VTS.R100.VTSLinkRenderer11
 				POSTypes.PromptInfo prompt = new POSTypes.PromptInfo(promptText, summaryText, alignment, promptType);
 				promptInfo_ = prompt;
 
-				// items
-				XmlNode itemsNode = requestNode["items"];
-				
 				// Icon Type
 				if(requestNode["icon"] != null)
 				{

@@ -40,10 +40,10 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon
         /// </summary>
         public void FromXml(XmlNode node)
         {
-            XmlNode printerNameNode = ConfigFileBase.FindNode(node, "printtofile");
-            if (printerNameNode != null)
+            XmlNode printToFileNode = ConfigFileBase.FindNode(node, "printtofile");
+            if (printToFileNode != null)
             {
-                PrintToFile = printerNameNode.InnerText;
+                PrintToFile = printToFileNode.InnerText;
             }
         }
 

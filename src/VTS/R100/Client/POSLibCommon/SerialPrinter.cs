@@ -128,13 +128,13 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon
 
 									for (byteIndex = 0; byteIndex < responseFromPrinter.Count; byteIndex++)
 									{
-										byte maskedResponse = responseFromPrinter.Bytes[byteIndex];
+										byte responseByte = responseFromPrinter.Bytes[byteIndex];
 										byte responseMask = responseMasks.Bytes[byteIndex];
 										byte expectedResponseValue = responseValues.Bytes[byteIndex];
 
 										// Every byte has to match; for example mask 0x08 with
 										// expected 0x00 needs bit 3 clear in that reply byte.
-										printerIsReady = printerIsReady && ((maskedResponse & responseMask) == expectedResponseValue);
+										printerIsReady = printerIsReady && ((responseByte & responseMask) == expectedResponseValue);
 									}
 								}
 								else
@@ -496,9 +496,9 @@ hardwareFlowControl_ = (bool.TryParse(node["hardwareflowcontrol"].InnerText, out
 					{
 						int numlines = text.Split('\n').Length;
 						serialPort_.ReadTimeout = TimeSpan.FromSeconds(5 + numlines * 0.25); // This is a more reasonable wait for each write 
-						ByteArray p = new ByteArray(Encoding.ASCII.GetBytes(text));
-						int bytesToSend = p.Count;
-						int bytesSent = serialPort_.Write(p);
+						ByteArray printData = new ByteArray(Encoding.ASCII.GetBytes(text));
+						int bytesToSend = printData.Count;
+						int bytesSent = serialPort_.Write(printData);
 
 						if(bytesSent == bytesToSend)
 						{

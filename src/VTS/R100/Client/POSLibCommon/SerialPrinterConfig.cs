@@ -188,10 +188,9 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon
 		public static ByteSize GetByteSize(string byteSize)
 		{
 			byteSize = byteSize.Trim().ToLower();
-			string data = byteSize;
-			if (data == null) 
+			if (byteSize == null) 
 				return ByteSize.EightBit;
-			switch (data)
+			switch (byteSize)
 			{
 				case "5":
 					return ByteSize.FiveBit;
@@ -230,10 +229,9 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon
 		public static Parity GetParity(string parity)
 		{
 			parity = parity.Trim().ToLower();
-			string data = parity;
-			if (data == null) 
+			if (parity == null) 
 				return Parity.No;
-			switch (data)
+			switch (parity)
 			{
 				case "no":
 					return Parity.No;
@@ -270,10 +268,9 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon
 		public static StopBits GetStopBits(string stopBits)
 		{
 			stopBits = stopBits.Trim().ToLower();
-			string data = stopBits;
-			if (data == null) 
+			if (stopBits == null) 
 				return StopBits.One;
-			switch (data)
+			switch (stopBits)
 			{
 				case "1":
 					return StopBits.One;

@@ -70,15 +70,15 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon
 					{
 						if (node.Name=="host")
 						{
-							address_=Galsabex.Payments.Core.DeviceIndependent.Environment.GetIPV4Address(node.InnerText.ToString());
+							address_=Galsabex.Payments.Core.DeviceIndependent.Environment.GetIPV4Address(node.InnerText);
 						}
 						else if (node.Name=="port")
 						{
 							// int.Parse throws FormatException on text that is not a number,
 							// before the range check runs.
-							port_=int.Parse(node.InnerText.ToString());
+							port_=int.Parse(node.InnerText);
 							// Zero passes this check, since ports 0 to 65535 are all accepted.
-							if (port_<0 || port_>65535)
+							if (port_<0 || port_>IPEndPoint.MaxPort)
 							{
 								logger_.LogError("VTS configuration 'port' value is invalid");
 								throw new ApplicationException("Configuration invalid");

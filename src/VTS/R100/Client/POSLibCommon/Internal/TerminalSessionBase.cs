@@ -117,9 +117,9 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 			LogDebugEx("Dispose; Invoked.");
 
 			// Each handler flag is true when idle and false while its handler runs.
-			while ((!printHandler_ || 
-					!showHandler_ || 
-					!cancelHandler_ || 
+			while ((!printHandlerIdle_ || 
+					!showHandlerIdle_ || 
+					!cancelHandlerIdle_ || 
 					locked_) && tries < maxTries)
 			{
 				Thread.Sleep(500);
@@ -129,7 +129,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 			if (tries >= maxTries)
 			{
 				logger_.LogWarning("Failed to cleanup terminal session correctly (Showing={0},Printing={1},Cancelling={2},Locked={3})",
-							showHandler_, printHandler_, cancelHandler_, locked_);
+							showHandlerIdle_, printHandlerIdle_, cancelHandlerIdle_, locked_);
 			}
 
 			LogDebugEx("Dispose; Invoking dialog_.Dispose()...");
@@ -670,7 +670,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 		private void PrintDialogHandler(object request)
 		{
 			// The flag is false while printing; Dispose waits on it.
-			printHandler_ = false;
+			printHandlerIdle_ = false;
 			try
 			{
 				VTSLinkPrintReceiptRequest printRequest = (VTSLinkPrintReceiptRequest)request;
@@ -693,14 +693,14 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 			{
 				logger_.LogError("Failed to print receipt - {0}", ex);
 			}
-			printHandler_ = true;
+			printHandlerIdle_ = true;
 		}
 
 		private void ShowDialog(VTSLinkDialogRequest request)
 		{
 			lock (this)
 			{
-				showHandler_ = false;
+				showHandlerIdle_ = false;
 
 				try
 				{
@@ -714,7 +714,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 					logger_.LogError("Failed to initiate dialog request - {0}", ex);
 
 					currentRequest_ = null;
-					showHandler_ = true;
+					showHandlerIdle_ = true;
 				}
 			}
 		}
@@ -749,14 +749,14 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 					// Cleared in every case so the next dialog request and Dispose are not
 					// blocked.
 					currentRequest_ = null;
-					showHandler_ = true;
+					showHandlerIdle_ = true;
 				}
 			}
 		}
 
 		private void CancelDialogHandler(object request)
 		{
-			cancelHandler_ = false;
+			cancelHandlerIdle_ = false;
 			VTSLinkRequest cancelRequest = request as VTSLinkRequest;
 
 			try
@@ -776,7 +776,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 			{
 				logger_.LogError("Invalid Request - {0}", ex.Message);
 			}
-			cancelHandler_ = true;
+			cancelHandlerIdle_ = true;
 		}
 
 		private void AbortDialogHandler()
@@ -901,7 +901,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 		private void BeginReadMessageHeader()
 		{
 			readingHeader_ = true;
-			BeginRead(16);
+			BeginRead(VTSLinkHeader.HeaderSize);
 		}
 
 		/// <summary>
@@ -1050,9 +1050,9 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLibCommon.Internal
 		private Timer linkIdleTimer_;
 
 		private bool isOpen_ = false;
-		private bool printHandler_ = true;
-		private bool showHandler_ = true;
-		private bool cancelHandler_ = true;
+		private bool printHandlerIdle_ = true;
+		private bool showHandlerIdle_ = true;
+		private bool cancelHandlerIdle_ = true;
 
 		private bool locked_ = false;
 
