@@ -404,7 +404,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms
 			{
 				e.Cancel = true;
 				this.topMargin.Focus();
-			};
+			}
 		}
 
 		private void leftMargin_Validating(object sender, System.ComponentModel.CancelEventArgs e)
@@ -417,7 +417,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms
 			{
 				e.Cancel = true;
 				this.leftMargin.Focus();
-			};		
+			}		
 		}
 
 		private void installedPrinters_Validating(object sender, System.ComponentModel.CancelEventArgs e)
@@ -439,7 +439,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms
 			{
 				e.Cancel = true;
 				this.lineHeight.Focus();
-			};		
+			}		
 		}
 
 		private void printTimeout_Validating(object sender, System.ComponentModel.CancelEventArgs e)
@@ -458,7 +458,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.AutoConfig.Forms
 			{
 				e.Cancel = true;
 				this.printTimeout.Focus();
-			};		
+			}		
 		}
 
 		private void useDefault_CheckedChanged(object sender, System.EventArgs e)

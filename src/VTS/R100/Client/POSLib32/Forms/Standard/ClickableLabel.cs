@@ -134,7 +134,7 @@ namespace Galsabex.Payments.VTS.R100.Client.POSLib32.Forms.Standard
                         g.DrawString(Text, myFont, textBrush, Width - s.Width - 2, (Height - s.Height) / 2.0f);
                 
                         break;
-                };
+                }
                         
                 
                 
